@@ -1,0 +1,48 @@
+using ShoperSharp.Entities;
+using System.Collections.Generic;
+
+namespace ShoperSharp.Managers
+{
+    /// <summary>
+    /// Read-only wrapper for "currencies"; List holds the last GetAll result.
+    /// </summary>
+    public class CurrenciesManager
+    {
+        Executor shoperConn;
+
+        public List<ShoperSharp.Entities.currencies> List { get; set; }
+
+        public CurrenciesManager(Executor shoperConnection)
+        {
+            shoperConn = shoperConnection;
+            List = new List<currencies>();
+        }
+
+        public List<currencies> GetAll()
+        {
+            List = shoperConn.RequestForGetList<currencies>("currencies", null);
+            return List;
+        }
+        public attributes Get(int id)
+        {
+            if (id < 1)
+                throw ShoperExceptions.NoIdForGet;
+
+            // Reads "currencies" but deserializes into the attributes type, as the return type
+            // declares.
+            return shoperConn.RequestForGetById<attributes>("currencies", id);
+        }
+        /// <summary>
+        /// False when List is null or empty, so it only shows that the last GetAll returned rows.
+        /// </summary>
+        public bool HasFilledList()
+        {
+            if (List != null && List.Count > 0)
+                return true;
+
+            return false;
+        }
+
+    }
+
+}
