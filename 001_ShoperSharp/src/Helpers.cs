@@ -479,7 +479,7 @@ namespace ShoperSharp
                 }
                 catch (Exception ecb)
                 {
-                    Worker?.ReportProgress(-1, new WiadomoscLoga("Bład podczas pobierania wariantu: " + ecb.Message, ERodzajInfo.INFO));
+                    Worker?.ReportProgress(-1, new WiadomoscLoga("Bład podczas pobierania wariantu: " + ecb.Message, ERodzajInfo.Informacja));
                 }
 
                 LinkerOrderRow row = new LinkerOrderRow(newProduct, prestaProduct.quantity);

@@ -5,7 +5,6 @@ using ShoperSharp;
 using ShoperSharp.Entities;
 using ShoperSharp.Lib;
 using ShoperSharp.Managers;
-using ShoperSharp.Utils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -6,5 +6,7 @@ public enum ERodzajInfo
     Blad,
     Ostrzezenie,
     Sukces,
-    Naglowek
+    Naglowek,
+    Informacja,
+    STATUS_OPERACJI
 }
