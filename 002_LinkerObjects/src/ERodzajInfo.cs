@@ -8,5 +8,8 @@ public enum ERodzajInfo
     Sukces,
     Naglowek,
     Informacja,
-    STATUS_OPERACJI
+    STATUS_OPERACJI,
+    InformacjaPogrubioneCzerwone,
+    Event,
+    Wykonanie
 }

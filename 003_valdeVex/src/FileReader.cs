@@ -8,8 +8,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using LinkerObjects;
-using ShoperSharp.ShoperObjects.Magazine;
-using ShoperSharp.RestApi;
 using System.Windows;
 using System.Net;
 

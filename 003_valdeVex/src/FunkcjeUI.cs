@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static valdeVex.UstawieniaGlobalne;
+using static UstawieniaGlobalne;
 
 namespace valdeVex
 {
@@ -41,7 +41,7 @@ namespace valdeVex
                 case ERodzajInfo.Ostrzezenie:
                     lbI.Foreground = KolorOstrzezenia;
                     break;
-                case ERodzajInfo.Powodzenie:
+                case ERodzajInfo.Sukces:
                     lbI.Foreground = KolorSukces;
                     break;
                 case ERodzajInfo.Informacja:

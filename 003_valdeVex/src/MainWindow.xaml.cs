@@ -15,13 +15,10 @@ using System.Xml.Linq;
 using valdeVex.UI_UserSettings;
 
 using System.Data.SqlClient;
-using valdeVex.SlownikPodstawowy;
 
-using Zenrilor;
 using System.Windows.Interop;
 using valdeVex.Properties;
 using System.ComponentModel;
-using valdeVex.Helpers;
 using ShoperSharp;
 using ShoperSharp.Entities;
 

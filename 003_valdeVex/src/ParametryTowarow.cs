@@ -13,7 +13,7 @@ namespace valdeVex
         /// The default matches RozpoznawanieProduktow.KodProduktu, one of the three options
         /// PobierzListe offers.
         /// </summary>
-        public static EFindBy RozpoznajProduktWg = EFindBy.Kod;
+        public static EFindBy RozpoznajProduktWg = EFindBy.KodProduktu;
         public static bool UsunZdjecia { get; set; }
         public static bool UsunWarianty { get; set; }
         public static bool UsunKategorieDodatkowe { get; set; }

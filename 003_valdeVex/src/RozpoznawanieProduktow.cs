@@ -9,8 +9,8 @@ namespace valdeVex
     /// </summary>
     public sealed class RozpoznawanieProduktow
     {
-        public static readonly RozpoznawanieProduktow KodProduktu = new RozpoznawanieProduktow(EFindBy.Kod, "Kod produktu");
-        public static readonly RozpoznawanieProduktow EAN = new RozpoznawanieProduktow(EFindBy.EAN, "Kod EAN");
+        public static readonly RozpoznawanieProduktow KodProduktu = new RozpoznawanieProduktow(EFindBy.KodProduktu, "Kod produktu");
+        public static readonly RozpoznawanieProduktow EAN = new RozpoznawanieProduktow(EFindBy.KodEAN, "Kod EAN");
         public static readonly RozpoznawanieProduktow NazwaProduktu = new RozpoznawanieProduktow(EFindBy.Nazwa, "Nazwa produktu");
 
         public string Nazwa { get; set; }

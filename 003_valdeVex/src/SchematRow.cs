@@ -1,9 +1,7 @@
 using GenericParsing;
 using LinkerObjects;
-using LinkerObjects.Logging;
 using Microsoft.Win32;
 using ShoperSharp;
-using ShoperSharp.Models.Product;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -177,7 +177,7 @@ namespace valdeVex.Stany
             productsLabel.Content = "";
             productsProgressBar.Value = 0;
             subProductsProgressBar.Value = 0;
-            FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo.DOBRZE));
+            FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("ZAKOŃCZONO", ERodzajInfo.Sukces));
         }
 
         /// <summary>

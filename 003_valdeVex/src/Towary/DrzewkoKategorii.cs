@@ -85,7 +85,7 @@ namespace valdeVex.Towary
             this.ErpIDTowarow = new List<int>();
         }
 
-        public KategoriaDrzewka(int id, string nazwa, int rodzicId, bool glowna,int pozycja)
+        public KategoriaDrzewka(int id, string nazwa, int rodzicId, bool glowna = false, int pozycja = 0)
         {
             ID = id;
             Nazwa = nazwa;

@@ -19,7 +19,7 @@ using ShoperSharp;
 using OfficeOpenXml;
 using Microsoft.Win32;
 using Application = System.Windows.Application;
-using valdeVex.Konfiguracja;
+using valdeVex.Dialogi;
 
 namespace valdeVex.Towary
 {
@@ -363,7 +363,7 @@ namespace valdeVex.Towary
         {
             // Both starting and stopping need a connected shop and a chosen file. Otherwise the
             // click either does nothing or only shows the connection message.
-            if (UstawieniaGlobalne.StatusPolaczeniaShoper == StatusPolaczeniaZeSklepem.SUKCES)
+            if (UstawieniaGlobalne.StatusPolaczeniaShoper == EStatusPolaczeniaShoper.Polaczony)
             {
                 if (!string.IsNullOrWhiteSpace(textBoxSciezka.Text))
                 {

@@ -15,6 +15,7 @@ namespace valdeVex.Towary
 		PW6,
 		PW7,
 		PW8,
+		Wydziel,
 	}
 
 }

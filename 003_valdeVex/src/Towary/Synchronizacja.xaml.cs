@@ -14,7 +14,6 @@ using OfficeOpenXml;
 using System.IO;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using LinkerObjects.Logi;
 using ShoperSharp;
 using ShoperSharp.Entities;
 using ShoperSharp.Lib;
@@ -108,7 +107,7 @@ namespace valdeVex.Towary
 
         if( !impToShoperWorker.IsBusy )
         {
-          if( UstawieniaGlobalne.StatusPolaczeniaShoper == EStatusPolaczeniaShoper.Polaczono )
+          if( UstawieniaGlobalne.StatusPolaczeniaShoper == EStatusPolaczeniaShoper.Polaczony )
           {
             PobierzUstawieniaSynchronizacji();
 
@@ -173,7 +172,7 @@ namespace valdeVex.Towary
     /// </summary>
     private bool SprawdzKluczNaSchemacie()
     {
-      if( ParametryTowarow.RozpoznajProduktWg == EFindBy.Reference )
+      if( ParametryTowarow.RozpoznajProduktWg == EFindBy.KodProduktu )
       {
         if( SchematNaDgv.FirstOrDefault( x => x.WybranePole.PoleSchematu == EPoleSchematuProduktu.Kod ) == null )
         {
@@ -181,7 +180,7 @@ namespace valdeVex.Towary
         }
         return true;
       }
-      else if( ParametryTowarow.RozpoznajProduktWg == EFindBy.EAN )
+      else if( ParametryTowarow.RozpoznajProduktWg == EFindBy.KodEAN )
       {
         if( SchematNaDgv.FirstOrDefault( x => x.WybranePole.PoleSchematu == EPoleSchematuProduktu.EAN ) == null )
         {
@@ -189,7 +188,7 @@ namespace valdeVex.Towary
         }
         return true;
       }
-      else if( ParametryTowarow.RozpoznajProduktWg == EFindBy.Name )
+      else if( ParametryTowarow.RozpoznajProduktWg == EFindBy.Nazwa )
       {
         if( SchematNaDgv.FirstOrDefault( x => x.WybranePole.PoleSchematu == EPoleSchematuProduktu.Nazwa ) == null )
         {
@@ -435,7 +434,7 @@ namespace valdeVex.Towary
           {
             // A failure of one product is logged and the loop moves on to the next. productIdx is
             // not advanced for it.
-            impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Błąd podczas operacji wysyłki do sklepu " + listaLinkerProduktów[cx].ProductData.Name + " [" + listaLinkerProduktów[cx].ProductData.Reference + "]: " + ex.Message, ERodzajInfo.Wyjatek ) );
+            impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Błąd podczas operacji wysyłki do sklepu " + listaLinkerProduktów[cx].ProductData.Name + " [" + listaLinkerProduktów[cx].ProductData.Reference + "]: " + ex.Message, ERodzajInfo.Blad ) );
           }
 
           // Each row's data is released as soon as it has been sent, since the list itself is kept
@@ -461,11 +460,11 @@ namespace valdeVex.Towary
       {
         // Out-of-memory is logged separately from other errors. Either way the run ends, and
         // RunWorkerCompleted restores the UI.
-        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Przekroczona ilość pamięci: " + ex.Message + "|" + ex.InnerException?.Message, ERodzajInfo.Wyjatek ) );
+        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Przekroczona ilość pamięci: " + ex.Message + "|" + ex.InnerException?.Message, ERodzajInfo.Blad ) );
       }
       catch( Exception ex )
       {
-        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Błąd synchronizacji: " + ex.Message, ERodzajInfo.Wyjatek ) );
+        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Błąd synchronizacji: " + ex.Message, ERodzajInfo.Blad ) );
       }
       
 
@@ -517,7 +516,7 @@ namespace valdeVex.Towary
       }
       catch( Exception ex )
       {
-        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Błąd podczas ustalania kategorii dla [" + linkTw.ProductData.Reference + "] " + linkTw.ProductData.Name + ": " + ex.Message, ERodzajInfo.Wyjatek ) );
+        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Błąd podczas ustalania kategorii dla [" + linkTw.ProductData.Reference + "] " + linkTw.ProductData.Name + ": " + ex.Message, ERodzajInfo.Blad ) );
       }
 
 
@@ -599,7 +598,7 @@ namespace valdeVex.Towary
 
 
             //UWAGA TUTAJ PW1 PRODUKTU MUSI POJAWIĆ SIĘ WCZEŚNIEJ PRZED WARIANTEM
-            products produkt = UstawieniaGlobalne.ShoperHelper.Products.CzyIstnieje( linkTw.PW1, EFindBy.Reference );
+            products produkt = UstawieniaGlobalne.ShoperHelper.Products.CzyIstnieje( linkTw.PW1, EFindBy.KodProduktu );
             if( produkt == null )
             {
               throw new Exception( "Nie można dodać wariantu, ponieważ produkt główny o kodzie \"" + linkTw.PW1 + "\" nie istnieje." );
@@ -632,13 +631,13 @@ namespace valdeVex.Towary
               }
               else
               {
-                impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Nie udało się dodać wariantu [" + linkTw.Reference + "] " + linkTw.Name, ERodzajInfo.Wyjatek ) );
+                impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Nie udało się dodać wariantu [" + linkTw.Reference + "] " + linkTw.Name, ERodzajInfo.Blad ) );
               }
 
             }
             catch( Exception ex )
             {
-              impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Wystąpił błąd podczas operacji wysyłki wariantu [" + linkTw.Reference + "] " + linkTw.Name + ": " + ex.Message, ERodzajInfo.Wyjatek ) );
+              impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Wystąpił błąd podczas operacji wysyłki wariantu [" + linkTw.Reference + "] " + linkTw.Name + ": " + ex.Message, ERodzajInfo.Blad ) );
             }
         }
 
@@ -668,14 +667,14 @@ namespace valdeVex.Towary
           }
           else
           {
-            impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Nie udało się zaktualizować wariantu [" + linkTw.Reference + "] " + linkTw.Name, ERodzajInfo.Wyjatek ) );
+            impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Nie udało się zaktualizować wariantu [" + linkTw.Reference + "] " + linkTw.Name, ERodzajInfo.Blad ) );
           }
 
 
         }
         catch( Exception ex )
         {
-          impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Wystąpił błąd podczas operacji aktualizacji wariantu [" + linkTw.Reference + "] " + linkTw.Name + ": " + ex.Message, ERodzajInfo.Wyjatek ) );
+          impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Wystąpił błąd podczas operacji aktualizacji wariantu [" + linkTw.Reference + "] " + linkTw.Name + ": " + ex.Message, ERodzajInfo.Blad ) );
         }
 
 
@@ -704,7 +703,7 @@ namespace valdeVex.Towary
       }
       else
       {
-        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( $"Nie udało się dodać produktu:  [{linkTw.ProductData.Reference}] {linkTw.ProductData.Name}", ERodzajInfo.Wyjatek ) );
+        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( $"Nie udało się dodać produktu:  [{linkTw.ProductData.Reference}] {linkTw.ProductData.Name}", ERodzajInfo.Blad ) );
       }
     }
 
@@ -777,7 +776,7 @@ namespace valdeVex.Towary
               }
               catch( Exception ex )
               {
-                impToShoperWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( cx + 1, linkTw.Combinations.Count ), new WiadomoscLoga( "Nie dodano kombinacji " + linkTw.Combinations[cx].ProductData.Reference + ": " + ex.Message, ERodzajInfo.Wyjatek ) );
+                impToShoperWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( cx + 1, linkTw.Combinations.Count ), new WiadomoscLoga( "Nie dodano kombinacji " + linkTw.Combinations[cx].ProductData.Reference + ": " + ex.Message, ERodzajInfo.Blad ) );
               }
             }
 
@@ -823,7 +822,7 @@ namespace valdeVex.Towary
                   }
                   catch( Exception ex )
                   {
-                    impToShoperWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( cx + 1, linkTw.Combinations.Count ), new WiadomoscLoga( "Nie dodano kombinacji " + linkTw.Combinations[cx].ProductData.Reference + ": " + ex.Message, ERodzajInfo.Wyjatek ) );
+                    impToShoperWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( cx + 1, linkTw.Combinations.Count ), new WiadomoscLoga( "Nie dodano kombinacji " + linkTw.Combinations[cx].ProductData.Reference + ": " + ex.Message, ERodzajInfo.Blad ) );
 
                   }
                 }
@@ -831,7 +830,7 @@ namespace valdeVex.Towary
               }
               catch( Exception ex )
               {
-                impToShoperWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( cx + 1, linkTw.Combinations.Count ), new WiadomoscLoga( "Błąd przy " + linkTw.Combinations[cx].ProductData.Reference + ": " + ex.Message, ERodzajInfo.Wyjatek ) );
+                impToShoperWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( cx + 1, linkTw.Combinations.Count ), new WiadomoscLoga( "Błąd przy " + linkTw.Combinations[cx].ProductData.Reference + ": " + ex.Message, ERodzajInfo.Blad ) );
               }
             }
 
@@ -843,7 +842,7 @@ namespace valdeVex.Towary
       }
       else
       {
-        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( $"Nie udało się zaktualizować produktu {linkTw.ProductData.Name} [{linkTw.ProductData.Reference}]", ERodzajInfo.Wyjatek ) );
+        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( $"Nie udało się zaktualizować produktu {linkTw.ProductData.Name} [{linkTw.ProductData.Reference}]", ERodzajInfo.Blad ) );
       }
 
     }
@@ -856,7 +855,7 @@ namespace valdeVex.Towary
       }
       else
       {
-        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Nie udało się dodać kombinacji " + combination.Name + " (" + combination.Reference + ")", ERodzajInfo.Wyjatek ) );
+        impToShoperWorker.ReportProgress( -1, new WiadomoscLoga( "Nie udało się dodać kombinacji " + combination.Name + " (" + combination.Reference + ")", ERodzajInfo.Blad ) );
       }
     }
 
@@ -1530,7 +1529,7 @@ namespace valdeVex.Towary
     {
       // Without an active connection nothing is done or logged. RunWorkerCompleted still
       // re-enables the import button.
-      if( UstawieniaGlobalne.StatusPolaczeniaShoper == EStatusPolaczeniaShoper.Polaczono )
+      if( UstawieniaGlobalne.StatusPolaczeniaShoper == EStatusPolaczeniaShoper.Polaczony )
       {
         UstawieniaGlobalne.ShoperHelper.Products.OnPostepPrac += ShopAPI_OnPostepPrac;
         try
@@ -1573,12 +1572,12 @@ namespace valdeVex.Towary
                       }
                       else
                       {
-                        usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć wariantu: " + nazwaWariantu + " z grupy wariantów:" + nazwaGrupyAura + " - Shoper nie podał powodu błędu", ERodzajInfo.Wyjatek ) );
+                        usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć wariantu: " + nazwaWariantu + " z grupy wariantów:" + nazwaGrupyAura + " - Shoper nie podał powodu błędu", ERodzajInfo.Blad ) );
                       }
                     }
                     catch( Exception ex )
                     {
-                      usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć wariantu: " + nazwaWariantu + " z grupy wariantów:" + nazwaGrupyAura + " - " + ex.Message, ERodzajInfo.Wyjatek ) );
+                      usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć wariantu: " + nazwaWariantu + " z grupy wariantów:" + nazwaGrupyAura + " - " + ex.Message, ERodzajInfo.Blad ) );
                     }
                   }
                   //koniec wariantów
@@ -1594,13 +1593,13 @@ namespace valdeVex.Towary
               }
               else
               {
-                usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć grupy: " + nazwaGrupyAura + " - Shoper nie podał powodu błędu", ERodzajInfo.Wyjatek ) );
+                usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć grupy: " + nazwaGrupyAura + " - Shoper nie podał powodu błędu", ERodzajInfo.Blad ) );
               }
 
             }
             catch( Exception ex )
             {
-              usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć grupy: " + nazwaGrupyAura + " - " + ex.Message, ERodzajInfo.Wyjatek ) );
+              usunGrupyWariantowWorker.ReportProgress( ShoperSharp.Lib.Functions.ObliczProcent( gr_i, grupyWariantowDoUsuniecia.Count ), new WiadomoscLoga( "Nie udało się usunąć grupy: " + nazwaGrupyAura + " - " + ex.Message, ERodzajInfo.Blad ) );
 
             }
           }
@@ -1609,7 +1608,7 @@ namespace valdeVex.Towary
         }
         catch( Exception ex )
         {
-          usunGrupyWariantowWorker.ReportProgress( -1, new WiadomoscLoga( "Wystąpił nieoczekiwany błąd podczas usuwania grup wariantów: " + ex.Message, ERodzajInfo.Wyjatek ) );
+          usunGrupyWariantowWorker.ReportProgress( -1, new WiadomoscLoga( "Wystąpił nieoczekiwany błąd podczas usuwania grup wariantów: " + ex.Message, ERodzajInfo.Blad ) );
         }
 
         usunGrupyWariantowWorker.ReportProgress( -1, new WiadomoscLoga( "Zakończono usuwanie wariantów", ERodzajInfo.Wykonanie ) );

@@ -180,12 +180,12 @@ namespace valdeVex.Ustawienia
         }
         private void labelWyslijSugestie_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ZglosSugestieWindow okno = new valdeVex.Ustawienia.ZglosSugestieWindow(UstawieniaGlobalne.LicencjaNIP, UstawieniaGlobalne.ShopBaseUrl, "Ustawienia"); okno.ShowDialog();
+            ZglosSugestieWindow okno = new ZglosSugestieWindow(UstawieniaGlobalne.LicencjaNIP, UstawieniaGlobalne.ShopBaseUrl, "Ustawienia"); okno.ShowDialog();
         }
 
         private void labelZglosBlad_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ZglosBladWindow okno = new valdeVex.Ustawienia.ZglosBladWindow(UstawieniaGlobalne.LicencjaNIP, UstawieniaGlobalne.ShopBaseUrl, "Ustawienia"); okno.ShowDialog();
+            ZglosBladWindow okno = new ZglosBladWindow(UstawieniaGlobalne.LicencjaNIP, UstawieniaGlobalne.ShopBaseUrl, "Ustawienia"); okno.ShowDialog();
         }
 
         /// <summary>
