@@ -309,7 +309,7 @@ namespace ShoperSharp
 
 
 
-                    newCustomer.Active = true;
+                    newCustomer.Active = shopCustomer.active > 0;
                     newCustomer.Email = shopCustomer.email;
                     newCustomer.FirstName = shopCustomer.firstname;
                     newCustomer.LastName = shopCustomer.lastname;
@@ -327,14 +327,9 @@ namespace ShoperSharp
 
         /// <summary>
         /// Throws when the user has no saved address, and only the first address returned is used.
-        /// The local customer object built here is not returned.
         /// </summary>
         private LinkerAddress Klient_PobierzAdres(users prestaCustomer)
         {
-            LinkerCustomer linkerCustomer = new LinkerCustomer();
-
-            linkerCustomer.Active = prestaCustomer.active > 0;
-
             user_addresses address = UserAddressesManager.GetByUser(prestaCustomer.user_id).FirstOrDefault();
             if (address == null)
             {
@@ -456,13 +451,11 @@ namespace ShoperSharp
                                     option_values value = OptionValuesManager.Get(attOpts[no].value_id);
                                     if (value != null && option != null)
                                     {
-                                        // The option value's text is stored under AttributeNames
-                                        // and the option's name under AttributeValues.
-                                        newProduct.AttributeNames.Add(value.translations.Values
+                                        newProduct.AttributeValues.Add(value.translations.Values
                                                                                         .Where(t => t.lang_id == GlobalSettings.LangID)
                                                                                         .FirstOrDefault()?.value);
 
-                                        newProduct.AttributeValues.Add(option.translations.Values
+                                        newProduct.AttributeNames.Add(option.translations.Values
                                                                                     .Where(t => t.lang_id == GlobalSettings.LangID)
                                                                                     .FirstOrDefault()?.name);
 

@@ -2197,7 +2197,7 @@ namespace ShoperSharp
 
             // --------------- uzupełnienie dodatkowych, nieobowiązkowych informacji
 
-            product.additional_producer = linkTw.ManufacturerName != null ? linkTw.ManufacturerReference : product.additional_producer;
+            product.additional_producer = linkTw.ManufacturerReference != null ? linkTw.ManufacturerReference : product.additional_producer;
             // Null keeps the current value, while an empty string overwrites it.
             product.additional_bloz12 = linkTw.BLOZ12 != null ? linkTw.BLOZ12 : product.additional_bloz12;
             product.additional_bloz7 = linkTw.BLOZ7 != null ? linkTw.BLOZ7 : product.additional_bloz7;
@@ -2366,7 +2366,7 @@ namespace ShoperSharp
                 // decides it automatically.
                 if(linkTw.AvailabityName.ToLower() == "automatyczne" || linkTw.AvailabityName.ToLower() == "automatycznie" || linkTw.AvailabityName.ToLower() == "automatyczna" || linkTw.AvailabityName.ToLower() == "null" || linkTw.AvailabityName.ToLower() == "0")
                 {
-                    product.stock.availiability_id = null;
+                    product.stock.availability_id = null;
                     return;
                 }
 
@@ -2375,7 +2375,7 @@ namespace ShoperSharp
                 availabilities stanDostMatch = SlownikDostepnosci.Where(x => x.translations.Any(t => t.Value.name.ToLower().Trim() == linkTw.AvailabityName.ToLower().Trim())).FirstOrDefault();
 
                 if (stanDostMatch == null) throw new Exception("Nie znaleziono stanu dostępności o nazwie \"" + linkTw.AvailabityName + "\". Należy dodać go do sklepu.");
-                else product.stock.availiability_id = stanDostMatch.availability_id;
+                else product.stock.availability_id = stanDostMatch.availability_id;
             }
 
         }

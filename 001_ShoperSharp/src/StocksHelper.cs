@@ -134,7 +134,7 @@ namespace ShoperSharp
 				int idParsed = -1;
 				if (int.TryParse(idstr, out idParsed))
 				{
-					znaleziony = Stany.Where(p => p.product_id == idParsed).FirstOrDefault();
+					znaleziony = Stany.Where(p => p.stock_id == idParsed).FirstOrDefault();
 				}
 			}
 

@@ -28,7 +28,7 @@ namespace ShoperSharp.Entities {
         public string ean { get; set; }
         public decimal weight { get; set; }
         public int weight_type { get; set; }
-        public int? availiability_id { get; set; }
+        public int? availability_id { get; set; }
         public int? delivery_id { get; set; }
         public int? gfx_id { get; set; }
         public decimal package { get; set; }
@@ -63,9 +63,9 @@ namespace ShoperSharp.Entities {
             try {
                 if (this.options != null) {
                     JavaScriptSerializer serializer = new JavaScriptSerializer();
-                    // Only works when ToString returns JSON; a parsed dictionary object does not,
-                    // and the parse fails silently.
-                    ops = serializer.Deserialize<Dictionary<string, string>>(this.options.ToString());
+                    // JSON text and JSON objects give their JSON through ToString; a parsed
+                    // dictionary (from RestSharp's deserializer) is serialized back first.
+                    ops = serializer.Deserialize<Dictionary<string, string>>(this.options is IDictionary<string, object> d ? serializer.Serialize(d) : this.options.ToString());
                 }
             }
             catch (Exception) {
