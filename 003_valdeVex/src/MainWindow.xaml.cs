@@ -164,6 +164,7 @@ namespace valdeVex
                     textBoxApiUser.Text = UI_Start.SHOP_ApiUser;
                     textBoxApiPass.Password = UI_Start.SHOP_ApiKey;
                     textBoxKlucz.Text = UI_Start.Licencja_Klucz;
+                    UstawieniaGlobalne.LicencjaNIP = UI_Start.Licencja_NIP;
                     
                     if (UI_Start.SHOP_SkonfigurowanoPolaczenie)
                     {
@@ -869,6 +870,7 @@ namespace valdeVex
                             }
                             textBoxNazwaProfilu.Text = selectedProfil.Nazwa;
                             textBoxKlucz.Text = selectedProfil.Licencja_Klucz;
+                            UstawieniaGlobalne.LicencjaNIP = selectedProfil.Licencja_NIP;
 
                             checkBoxZapisujHasloNexo.IsChecked = selectedProfil.ERP_Uruchamiaj;
                             checkBoxProfilGlowny.IsChecked = selectedProfil.Glowny;
@@ -938,6 +940,7 @@ namespace valdeVex
                 labelApiPass.Content = new string('*', textBoxApiPass.Password.Length);
                 labelApiUser.Content = textBoxApiUser.Text.Replace(" ", "");
                 
+                labelNIP.Content = UstawieniaGlobalne.LicencjaNIP;
                 labelKluczLicencji.Content = textBoxKlucz.Text;
             }catch(Exception){}
         }

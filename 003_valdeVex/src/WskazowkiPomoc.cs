@@ -183,17 +183,17 @@ namespace valdeVex
                         WskazowkiPomocWartosci.Pobierz_TwButtonPrestaSubiekt(tb);
                         break;
                     }
-                case "usunZdjeciaShoperCheckBox":
+                case "tw_checkBoxUsunZdjeciaShop":
                     {
                         WskazowkiPomocWartosci.Pobierz_TwUsunZdjeciaPrestaCheckBox(tb);
                         break;
                     }
-                case "tylkoCenyShoperCheckBox":
+                case "tw_checkBoxTylkoCeny":
                     {
                         WskazowkiPomocWartosci.Pobierz_TwTylkoCenyPrestaCheckBox(tb);
                         break;
                     }
-                case "updImpRadioButton":
+                case "tw_updImpRadioButton":
                     {
                         WskazowkiPomocWartosci.Pobierz_TwUpdImpRadioButton(tb);
                         break;
@@ -203,7 +203,7 @@ namespace valdeVex
                         WskazowkiPomocWartosci.Pobierz_TwImpRadioButton(tb);
                         break;
                     }
-                case "updRadioButton":
+                case "tw_updRadioButton":
                     {
                         WskazowkiPomocWartosci.Pobierz_TwUpdRadioButton(tb);
                         break;

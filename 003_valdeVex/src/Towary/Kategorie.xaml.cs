@@ -419,18 +419,17 @@ namespace valdeVex.Towary
                     // With no column selected the index is -1, so reading the cell throws. The
                     // catch below shows that as a message.
                     int iKolumny = comboBoxKolumnaKategorii.SelectedIndex;
-                    char[] separator = textBoxSeparator.Text.ToArray();
+                    string[] separator = new[] { textBoxSeparator.Text };
                     string dCell = "";
                     for (int i = 0; i < dTable.Rows.Count; i++)
                     {
                         dCell = dTable.Rows[i][iKolumny].ToString()?.Trim();
                         if (!string.IsNullOrWhiteSpace(dCell))
                         {
-                            // Every character of the separator text acts as a separator on its
-                            // own. With "/>", the cell "Dom>Kuchnia/Noże" splits into "Dom",
-                            // "Kuchnia" and "Noże". Empty pieces are skipped, so "Dom//Noże" puts
-                            // "Noże" directly under "Dom".
-                            string[] podkategorie = dCell.Split(separator);
+                            // The whole separator text separates the levels. With ">>", the cell
+                            // "Dom>>Kuchnia>>Noże" splits into "Dom", "Kuchnia" and "Noże". Empty
+                            // pieces are skipped, so "Dom>>>>Noże" puts "Noże" directly under "Dom".
+                            string[] podkategorie = dCell.Split(separator, StringSplitOptions.None);
                             if (podkategorie.Count() > 0)
                             {
                                 string katGlownaNazwa = podkategorie[0].ToLower().Trim();
@@ -1067,7 +1066,7 @@ namespace valdeVex.Towary
 
                 // The sheet name comes from TABLE_NAME above and is put between brackets in the
                 // query.
-                string sheet = comboBoxArkusze.Text;
+                string sheet = comboBoxArkusze.SelectedItem.ToString();
                 OleDbDataAdapter dAdapter = new OleDbDataAdapter("select * from [" + sheet + "]", excelConn);
 
                 DataSet dSet = new DataSet();

@@ -1194,17 +1194,17 @@ namespace valdeVex.Towary
         }
 
         // Sheet names come from TABLE_NAME in the schema table and are bracketed for the query.
-        OleDbDataAdapter oleAdapter = new OleDbDataAdapter( "select * from [" + comboBoxArkusze.Text + "]", excelConn );
+        OleDbDataAdapter oleAdapter = new OleDbDataAdapter( "select * from [" + comboBoxArkusze.SelectedItem.ToString() + "]", excelConn );
 
         //przetwarzanie
         System.Data.DataSet ds = new System.Data.DataSet();
-        oleAdapter.Fill( ds, $"[{comboBoxArkusze.Text}]" );
+        oleAdapter.Fill( ds, $"[{comboBoxArkusze.SelectedItem.ToString()}]" );
 
         excelConn.Close();
 
         // The table was filled under the bracketed name, so it must be looked up under the same
         // string.
-        dTable = ds.Tables[$"[{comboBoxArkusze.Text}]"];
+        dTable = ds.Tables[$"[{comboBoxArkusze.SelectedItem.ToString()}]"];
 
         PrzyporzadkujPolaDoKolumn();
       }
