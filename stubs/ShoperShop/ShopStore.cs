@@ -451,7 +451,7 @@ namespace ShoperShop
 
         #region Filtry
         /// <summary>
-        /// filters is {"field": {"operator": "value"}} or {"field": "value"}; fields may be dotted
+        /// filters is {"field": {"operator": "value"}} with =, >= or LIKE; fields may be dotted
         /// (stock.code, translations.pl_PL.name).
         /// </summary>
         static List<KeyValuePair<string, JObject>> PrzygotujFiltry(string filtry)
@@ -462,7 +462,7 @@ namespace ShoperShop
             try { ob = (JObject)Parsuj(filtry); }
             catch (Exception) { throw new ShopError(400, "validation_error", "filters: niepoprawny JSON"); }
             foreach (var p in ob.Properties())
-                wynik.Add(new KeyValuePair<string, JObject>(p.Name, p.Value as JObject ?? new JObject { ["="] = p.Value }));
+                wynik.Add(new KeyValuePair<string, JObject>(p.Name, (JObject)p.Value));
             return wynik;
         }
 
@@ -482,11 +482,7 @@ namespace ShoperShop
                 switch (w.Name.ToUpperInvariant())
                 {
                     case "=": ok = jest != null && por == 0; break;
-                    case "!=": case "<>": ok = por != 0; break;
-                    case ">": ok = jest != null && por > 0; break;
                     case ">=": ok = jest != null && por >= 0; break;
-                    case "<": ok = jest != null && por < 0; break;
-                    case "<=": ok = jest != null && por <= 0; break;
                     case "LIKE":
                         string wzor = "^" + Regex.Escape(oczekiwana).Replace("%", ".*").Replace("_", ".") + "$";
                         ok = jest != null && Regex.IsMatch(jest, wzor, RegexOptions.IgnoreCase | RegexOptions.Singleline);
