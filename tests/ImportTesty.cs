@@ -38,12 +38,12 @@ namespace Tests
         /// impToShoperWorker_DoWork: products from the file, the shop's dictionaries, producers,
         /// attributes and units once, then each product found by the key and updated, or added.
         /// </summary>
-        void Importuj(DataTable dTable, EFindBy klucz, string separator = ">")
+        void Importuj(DataTable dTable, EFindBy klucz, string separator = ">", PoleSchematuProduktu[] schemat = null)
         {
             ShoperHelper h = Polacz();
             FileReader.Worker = h.Products.Worker;
             FileReader.OnPostepPracZOpisem = (i, s, o) => { };
-            var kolumny = Schemat.Select((p, i) => new DGVRow { Index = i, ColExcel = dTable.Columns[i].ColumnName, WybranePole = p }).ToList();
+            var kolumny = (schemat ?? Schemat).Select((p, i) => new DGVRow { Index = i, ColExcel = dTable.Columns[i].ColumnName, WybranePole = p }).ToList();
             List<LinkerProduct> lista = FileReader.PobierzLinkerProducts(dTable, kolumny);
 
             h.Products.PobierzDrzewkoKategorii();
@@ -65,8 +65,19 @@ namespace Tests
                 try
                 {
                     products product = h.Products.CzyIstnieje(linkTw.ProductData, klucz, true);
+                    if (linkTw.ProductData.FeaturesForOrder.Count > 0)
+                        h.Products.DodajOpcjeWariantow(linkTw.ProductData.PW1, linkTw.ProductData.FeaturesForOrder.ToList());
                     if (product != null)
                         Assert.True(h.Products.Aktualizuj(product, linkTw));
+                    else if (h.Products.Kombinacja_Istnieje(linkTw.ProductData) == null && !string.IsNullOrWhiteSpace(linkTw.ProductData.PW1) && linkTw.ProductData.FeaturesForOrder.Count > 0)
+                    {
+                        // DodajWariant: the group "eL_" + PW1 is set only on the fetched product
+                        // that is handed to Kombinacje_Dodaj.
+                        products glowny = h.Products.CzyIstnieje(linkTw.ProductData.PW1, EFindBy.KodProduktu);
+                        int grupaID = h.Products.WczytajGrupeWariantow(linkTw.ProductData.PW1);
+                        if (grupaID > 0) glowny.group_id = grupaID;
+                        Assert.True(h.Products.Kombinacje_Dodaj(glowny, linkTw.ProductData, null, false) > 0);
+                    }
                     else if (linkTw.ProductData.PriceSell == null || linkTw.ProductData.PriceSell == 0)
                         throw new Exception("Pobrana cena sprzedaży produktu wynosi 0.");
                     else
@@ -123,6 +134,64 @@ namespace Tests
             Assert.Equal(p.product_id, po.product_id);
             Assert.Equal(99.00M, po.stock.price);
             Assert.Equal(5M, po.stock.stock);
+        }
+
+        /// <summary>
+        /// A product row and its variant row ("Wariant dla" and "Wariant-Cecha") imported from a
+        /// CSV file; returns the product's code.
+        /// </summary>
+        string ImportujWariant(ShoperHelper h)
+        {
+            string kat = Unikalny("Noze"), kod = Unikalny("NOZ"), producent = Unikalny("Kuznia");
+            h.Products.DodajKategorie(kat);
+            string plik = Plik(".csv");
+            File.WriteAllText(plik,
+                "Kod;Nazwa;Cena;Stan;EAN;VAT;Kategoria;Producent;Cecha;Wariant dla;Wariant-Cecha\n" +
+                $"{kod};Nóż;80.00;6;;23;{kat};{producent};Stal:Nierdzewna;;\n" +
+                $"{kod}-M;Nóż M;85.00;3;;23;{kat};{producent};;{kod};Rozmiar:M\n");
+            var schemat = Schemat.Concat(new[] { PoleSchematuProduktu.WariantDla, PoleSchematuProduktu.WariantCecha }).ToArray();
+            Importuj(FileReader.GetDataTableFromCsv(plik, ';', '"', "utf-8", true), EFindBy.KodProduktu, ">", schemat);
+            Assert.DoesNotContain(Logi, l => l.RodzajInfo == ERodzajInfo.Blad);
+            return kod;
+        }
+
+        [Fact]
+        public void ImportCsv_WariantDodanyDoProduktuZWierszaWyzej()
+        {
+            ShoperHelper h = Polacz();
+            string kod = ImportujWariant(h);
+
+            LinkerProduct odczytany = h.Products.PobierzProdukt(h.Products.CzyIstnieje(kod, EFindBy.KodProduktu));
+            var komb = Assert.Single(odczytany.Combinations).ProductData;
+            Assert.Equal(kod + "-M", komb.Reference);
+            var opcja = Assert.Single(komb.FeaturesForOrder);
+            Assert.Equal(("Rozmiar", "M"), (opcja.Feature, opcja.Value));
+        }
+
+        [Fact]
+        public void UsunGrupyWariantow_UsuwaWariantyIGrupeZostawiaStanGlowny()
+        {
+            ShoperHelper h = Polacz();
+            string kod = ImportujWariant(h);
+            products produkt = h.Products.CzyIstnieje(kod, EFindBy.KodProduktu);
+
+            // UsunGrupyWariantowWorker_DoWork: every group named "el…", the stocks of its products
+            // but each product's base stock, then the group itself.
+            var grupy = h.Products.optGroupsManager.GetAll().Where(g => g.translations.Values.Any(t => t.name.ToLower().StartsWith("el"))).ToList();
+            foreach (option_groups grupa in grupy)
+            {
+                foreach (products p in h.Products.ProductsManager.GetByGroupID(grupa.group_id))
+                    foreach (product_stocks wariant in h.Products.ProductStocksManager.GetFrom(p.product_id))
+                        if (p.stock.stock_id != wariant.stock_id)
+                            Assert.True(h.Products.ProductStocksManager.Delete(wariant.stock_id));
+                Assert.True(h.Products.optGroupsManager.Delete(grupa.group_id));
+            }
+
+            Assert.Contains(grupy, g => g.group_id == produkt.group_id);
+            Assert.DoesNotContain(h.Products.optGroupsManager.GetAll(), g => g.group_id == produkt.group_id);
+            product_stocks stan = Assert.Single(h.Products.ProductStocksManager.GetFrom(produkt.product_id));
+            Assert.Equal(produkt.stock.stock_id, stan.stock_id);
+            Assert.Equal(6, stan.stock);
         }
 
         [Fact]

@@ -206,6 +206,12 @@ namespace ShoperShop
                     Wymagaj("products", (int?)body["product_id"] ?? 0, 400);
                     body = NowyStan(body);
                     body["extended"] = 1;
+                    // A product without a variant group takes the group of the options of the
+                    // first variant added to it; a product that has a group keeps it.
+                    JObject produkt = tabele["products"][(int)body["product_id"]];
+                    var opcja = (body["options"] as JObject)?.Properties().FirstOrDefault();
+                    if (((int?)produkt["group_id"] ?? 0) == 0 && opcja != null)
+                        produkt["group_id"] = tabele["options"][int.Parse(opcja.Name)]["group_id"];
                     break;
                 case "product-images":
                     int pid = (int?)body["product_id"] ?? 0;
