@@ -1,4 +1,5 @@
 using LinkerObjects;
+using System;
 using Xunit;
 
 namespace Tests
@@ -32,6 +33,13 @@ namespace Tests
             Assert.Equal("Narnia", LinkFunctions.PrzelumaczKraj("Narnia"));
             Assert.Equal(66, LinkFunctions.CalcPercent(2, 3));
             Assert.Equal(100, LinkFunctions.CalcPercent(5, 0));
+        }
+
+        [Fact]
+        public void EstymowanyCzas_PozostalyCzasWedlugTempa()
+        {
+            // Half of the items done in 100 s leaves 100 s more.
+            Assert.Equal("0d 00g 01m 40s", LinkFunctions.EstymowanyCzas(DateTime.Now.AddSeconds(-100), 50, 100));
         }
     }
 }

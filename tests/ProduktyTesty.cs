@@ -63,6 +63,16 @@ namespace Tests
 
             var niezalogowany = Assert.Throws<Exception>(() => new ProductsHelper(new Executor()).PobierzProducentow());
             Assert.Same(ShoperExceptions.NotLogged, niezalogowany);
+
+            // Helpers made later with another connection leave this one's helpers on their own.
+            new StocksHelper(new Executor());
+            Assert.NotEmpty(h.Products.PobierzStawkiVAT());
+            Assert.NotEmpty(h.Stocks.PobierzSlownikCzasowDostawy());
+            Assert.Equal("PLN", Assert.IsType<currencies>(h.Orders.CurrenciesManager.Get(1)).name);
+
+            // The API password is sent in the body of auth alone, never in a request's address.
+            Assert.Contains(fx.Sklep.Zapytania.ToArray(), z => z == "POST /webapi/rest/auth");
+            Assert.DoesNotContain(fx.Sklep.Zapytania.ToArray(), z => z.Contains("client_secret"));
         }
 
         [Fact]
@@ -191,6 +201,11 @@ namespace Tests
             Assert.Equal("KAT-77", p.additional_producer);
             Assert.Equal(2, h.Products.ImageManager.GetFrom(p.product_id).Count);
             Assert.Equal("czerwony", p.GetAttributes().Single().Value[idKolor.ToString()]);
+            // The main image sent again is recognised by its bytes as well.
+            towar.ProductData.DefaultImage = Zdjecie1;
+            Assert.True(h.Products.Aktualizuj(p, towar));
+            p = h.Products.CzyIstnieje(p.product_id);
+            Assert.Equal(2, h.Products.ImageManager.GetFrom(p.product_id).Count);
 
             // Gross prices are only rounded; the promotion is the difference to the new price.
             var ceny = new LinkerProductBase { PricesNetto = false, PriceSell = 200.004M, PriceBuy = 150M };
@@ -201,6 +216,20 @@ namespace Tests
             Assert.Equal(150M, p.stock.price_buying);
             Assert.Equal(20.00M, p.special_offer.discount);
             Assert.Equal("2030.01.01", p.special_offer.date_from);
+        }
+
+        [Fact]
+        public void Dodaj_BezWorkeraZapisujeProduktZeStawkaVatPoWartosci()
+        {
+            var h = new ShoperHelper(fx.Sklep.Url, SklepFixture.Id, SklepFixture.Sekret);
+            var towar = Towar(Unikalny("KS"), "Książka", h.Products.DodajKategorie(Unikalny("Ksiazki")));
+            towar.ProductData.TaxRate = 8;
+            products dodany = h.Products.Dodaj(towar);
+
+            // The rate of value 8 is taken, not the "18%" listed before it.
+            products p = h.Products.CzyIstnieje(dodany.product_id);
+            Assert.Equal(h.Products.StawkiVat.Single(s => s.value == 8).tax_id, p.tax_id);
+            Assert.Equal(108.00M, p.stock.price);
         }
 
         [Fact]
@@ -239,6 +268,15 @@ namespace Tests
             // A reference "code_stockId" finds the combination when no stock has that code.
             Assert.Equal(stockId, h.Products.Kombinacja_Istnieje(new LinkerProductBase { Reference = kod + "_" + stockId }).stock_id);
             Assert.Null(h.Products.Kombinacja_Istnieje(new LinkerProductBase { Reference = kod + "-XL" }));
+
+            // Another product's variants replace the cached options; a later combination of the
+            // first product still gets its option.
+            string kod2 = Unikalny("KOSZ");
+            ProduktZWariantem(h, kod2, kod2 + "-M", "M");
+            var drugi = new LinkerProductBase { Reference = kod + "-M2", PriceSell = 90M };
+            drugi.FeaturesForOrder.Add(new ProductFeatureForOrder("Rozmiar", "M"));
+            h.Products.Kombinacje_Dodaj(produkt, drugi, null);
+            Assert.Equal(opcja.value_id, Assert.Single(h.Products.Kombinacja_Istnieje(drugi).GetOptions()).value_id);
         }
 
         [Fact]
@@ -275,6 +313,17 @@ namespace Tests
             Assert.Equal(110.70M, komb.PriceSell);
             var opcja = Assert.Single(komb.FeaturesForOrder);
             Assert.Equal(("Rozmiar", "L"), (opcja.Feature, opcja.Value));
+
+            // Overwriting prices of the combination are read as its own retail, wholesale and
+            // special prices.
+            product_stocks stan = h.Products.ProductStocksManager.GetFrom(produkt.product_id).Single(s => s.stock_id == stockId);
+            stan.price_type = stan.price_type_wholesale = stan.price_type_special = (int)EtypCenyKomb.Nadpisz;
+            stan.price = 150M;
+            stan.price_wholesale = 120M;
+            stan.price_special = 99M;
+            Assert.True(h.Products.ProductStocksManager.Update(stan));
+            komb = Assert.Single(h.Products.PobierzProdukt(h.Products.CzyIstnieje(produkt.product_id)).Combinations).ProductData;
+            Assert.Equal(new decimal?[] { 150M, 120M, 99M }, new[] { komb.PriceSell, komb.PriceSell2, komb.PriceSell3 });
         }
 
         [Fact]
@@ -309,6 +358,16 @@ namespace Tests
             h.Stocks.DodajDoWyslania(9, new LinkerProductBase { Reference = kod.ToLower() });
             h.Stocks.WyslijStany();
             Assert.Equal(9, h.Products.CzyIstnieje(produkt.product_id).stock.stock);
+
+            // A variant's own code found as the product changes that variant, not the first row.
+            string kod2 = Unikalny("STAN");
+            var (produkt2, stockId2) = ProduktZWariantem(h, kod2, kod2 + "-M", "M");
+            h.Stocks.PobierzStany();
+            h.Stocks.DodajDoWyslania(5, new LinkerProductBase { Reference = kod2 + "-M" });
+            h.Stocks.WyslijStany();
+            stany = h.Products.ProductStocksManager.GetFrom(produkt2.product_id);
+            Assert.Equal(5, stany.Single(s => s.stock_id == stockId2).stock);
+            Assert.Equal(4, stany.Single(s => s.stock_id != stockId2).stock);
         }
     }
 }

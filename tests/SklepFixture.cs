@@ -9,7 +9,7 @@ namespace Tests
 {
     /// <summary>
     /// One stand-in of the Shoper shop (stubs/ShoperShop) on a free port for all shop tests. The
-    /// helpers keep their executor in static fields, so these tests run one after another.
+    /// helpers share static settings and flags, so these tests run one after another.
     /// </summary>
     public class SklepFixture : IDisposable
     {

@@ -17,7 +17,7 @@ namespace ShoperSharp
         /// <summary>
         /// Ustawienia połączenia ze sklepem
         /// </summary>
-        private static Executor executor = new Executor();
+        private Executor executor = new Executor();
         /// <summary>
         /// Metoda obsługująca zdarzenie postępu pracy
         /// </summary>
@@ -139,10 +139,8 @@ namespace ShoperSharp
         /// <param name="shopConn"></param>
         public ProductsHelper(Executor shopConn)
         {
-            // The executor field is static, so this assignment replaces the connection for every
-            // ProductsHelper instance. Managers created later inside the Pobierz and Dodaj methods
-            // use whichever connection was assigned last. The managers below are built from it
-            // once and keep the instance they were given.
+            // Each helper keeps its own connection. Managers created later inside the Pobierz and
+            // Dodaj methods use it, and the managers below are built from it once.
             executor = shopConn;
 
             ProductsManager = new ProductsManager(executor);
@@ -851,8 +849,7 @@ namespace ShoperSharp
                             // A non-positive id may still mean the option was created. The code
                             // waits 5 s, reloads the group's options and only retries the add
                             // after a further 3 s when the option is still not found. If the
-                            // reload finds it, option_id keeps the failed value and the check
-                            // below reports a warning.
+                            // reload finds it, that option is used.
                             if (opt.option_id < 1)
                             {
                                 System.Threading.Thread.Sleep(5000);
@@ -866,6 +863,8 @@ namespace ShoperSharp
                                     System.Threading.Thread.Sleep(3000);
                                     opt.option_id = optManager.Add(opt);
                                 }
+                                else
+                                    opt = istnieje;
                             }
 
                             if (opt.option_id > 0)
@@ -1264,31 +1263,31 @@ namespace ShoperSharp
 
             produkt.ManufacturerReference = linkTw.ProductData.ManufacturerReference;
 
-            // For Kwota and Nadpisz the base price is taken as is. Powieksz adds the combination
-            // price and Pomniejsz subtracts it. For example, base 100.00 with Pomniejsz 10.00
-            // gives 90.00. Any other type leaves PriceSell unset.
+            // Kwota takes the base price as is and Nadpisz the combination's own price. Powieksz
+            // adds the combination price and Pomniejsz subtracts it. For example, base 100.00 with
+            // Pomniejsz 10.00 gives 90.00. Any other type leaves PriceSell unset.
             if (comb.price_type == (int)EtypCenyKomb.Kwota)
                 produkt.PriceSell = prestaProduct.stock.price;
             else if (comb.price_type == (int)EtypCenyKomb.Nadpisz)
-                produkt.PriceSell = prestaProduct.stock.price;
+                produkt.PriceSell = comb.price;
             else if (comb.price_type == (int)EtypCenyKomb.Powieksz)
                 produkt.PriceSell = comb.price + prestaProduct.stock.price;
             else if (comb.price_type == (int)EtypCenyKomb.Pomniejsz)
                 produkt.PriceSell = prestaProduct.stock.price - comb.price;
 
             // Wholesale and special prices are computed only when the combination has its own
-            // value. The branches read the product's matching price through .Value, which throws
-            // when the product has none.
+            // value, by the same rules against the product's matching price. All but Nadpisz read
+            // that price through .Value, which throws when the product has none.
             if (comb.price_wholesale.HasValue)
             {
                 if (comb.price_type_wholesale == (int)EtypCenyKomb.Kwota)
                     produkt.PriceSell2 = prestaProduct.stock.price_wholesale.Value;
                 else if (comb.price_type_wholesale == (int)EtypCenyKomb.Nadpisz)
-                    produkt.PriceSell2 = comb.price + prestaProduct.stock.price_wholesale.Value;
+                    produkt.PriceSell2 = comb.price_wholesale.Value;
                 else if (comb.price_type_wholesale == (int)EtypCenyKomb.Powieksz)
-                    produkt.PriceSell2 = comb.price + prestaProduct.stock.price_wholesale.Value;
+                    produkt.PriceSell2 = comb.price_wholesale.Value + prestaProduct.stock.price_wholesale.Value;
                 else if (comb.price_type_wholesale == (int)EtypCenyKomb.Pomniejsz)
-                    produkt.PriceSell2 = prestaProduct.stock.price - comb.price_wholesale.Value;
+                    produkt.PriceSell2 = prestaProduct.stock.price_wholesale.Value - comb.price_wholesale.Value;
             }
 
             if (comb.price_special.HasValue)
@@ -1296,11 +1295,11 @@ namespace ShoperSharp
                 if (comb.price_type_special == (int)EtypCenyKomb.Kwota)
                     produkt.PriceSell3 = prestaProduct.stock.price_special.Value;
                 else if (comb.price_type_special == (int)EtypCenyKomb.Nadpisz)
-                    produkt.PriceSell3 = comb.price + prestaProduct.stock.price_special.Value;
+                    produkt.PriceSell3 = comb.price_special.Value;
                 else if (comb.price_type_special == (int)EtypCenyKomb.Powieksz)
-                    produkt.PriceSell3 = comb.price + prestaProduct.stock.price_special.Value;
+                    produkt.PriceSell3 = comb.price_special.Value + prestaProduct.stock.price_special.Value;
                 else if (comb.price_type_special == (int)EtypCenyKomb.Pomniejsz)
-                    produkt.PriceSell3 = prestaProduct.stock.price - comb.price_special.Value;
+                    produkt.PriceSell3 = prestaProduct.stock.price_special.Value - comb.price_special.Value;
             }
 
             if (comb.price_buying.HasValue)
@@ -1308,8 +1307,8 @@ namespace ShoperSharp
                 produkt.PriceBuy = comb.price_buying.Value;
             }
 
-            // Any failure while resolving options is swallowed, so the combination is still
-            // returned with the features found so far.
+            // A failure while resolving options is logged, and the combination is still returned
+            // with the features found so far.
             try
             {
                 List<product_stocks_options> opcje = comb.GetOptions();
@@ -1368,8 +1367,9 @@ namespace ShoperSharp
                 }
 
             }
-            catch (Exception)
+            catch (Exception exOpcje)
             {
+                Worker?.ReportProgress(-1, new WiadomoscLoga("Błąd podczas pobierania opcji wariantu " + produkt.Reference + ": " + exOpcje.Message, ERodzajInfo.Ostrzezenie));
             }
 
             // The combination shares the parent's feature list object rather than a copy.
@@ -1433,7 +1433,10 @@ namespace ShoperSharp
                         }
                     }
                 }
-                catch (Exception) { }
+                catch (Exception exZdjecia)
+                {
+                    Worker?.ReportProgress(-1, new WiadomoscLoga("Błąd podczas pobierania zdjęć: " + exZdjecia.Message, ERodzajInfo.Ostrzezenie));
+                }
                 wc.Dispose();
             }
         }
@@ -1644,9 +1647,8 @@ namespace ShoperSharp
 
             products localProduct = new products();
 
-            // With no Worker the comparison is null == false, which is false, so every step is
-            // skipped and an empty product is returned without being saved.
-            if (Worker?.CancellationPending == false)
+            // Each step runs unless a Worker is set and cancelled.
+            if (Worker?.CancellationPending != true)
             {
                 try
                 {
@@ -1662,7 +1664,7 @@ namespace ShoperSharp
 
             }
 
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1682,7 +1684,7 @@ namespace ShoperSharp
                 }
             }
 
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1697,7 +1699,7 @@ namespace ShoperSharp
 
             }
 
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1712,7 +1714,7 @@ namespace ShoperSharp
 
             }
 
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1726,7 +1728,7 @@ namespace ShoperSharp
                 }
 
             }
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1740,7 +1742,7 @@ namespace ShoperSharp
                 }
 
             }
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1755,7 +1757,7 @@ namespace ShoperSharp
 
             }
 
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1780,7 +1782,7 @@ namespace ShoperSharp
                 }
             }
 
-            if (Worker?.CancellationPending == false && GlobalSettings.MaxPhotos > 0)
+            if (Worker?.CancellationPending != true && GlobalSettings.MaxPhotos > 0)
             {
                 try
                 {
@@ -1805,7 +1807,7 @@ namespace ShoperSharp
         /// <returns></returns>
         public bool AktualizujCeny(products product, LinkerProductBase linkTw)
         {
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
                 try
                 {
@@ -1820,7 +1822,7 @@ namespace ShoperSharp
             }
 
             bool madeChanges = false;
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1855,7 +1857,7 @@ namespace ShoperSharp
 
             // When OnlyPricesUpdate is set, only prices, delivery time, availability and the final
             // update run.
-            if (Worker?.CancellationPending == false && !GlobalSettings.OnlyPricesUpdate)
+            if (Worker?.CancellationPending != true && !GlobalSettings.OnlyPricesUpdate)
             {
                 try
                 {
@@ -1870,7 +1872,7 @@ namespace ShoperSharp
 
             }
 
-            if (Worker?.CancellationPending == false && !GlobalSettings.OnlyPricesUpdate)
+            if (Worker?.CancellationPending != true && !GlobalSettings.OnlyPricesUpdate)
             {
 
                 try
@@ -1884,7 +1886,7 @@ namespace ShoperSharp
                 }
             }
 
-            if (Worker?.CancellationPending == false && !GlobalSettings.OnlyPricesUpdate)
+            if (Worker?.CancellationPending != true && !GlobalSettings.OnlyPricesUpdate)
             {
 
                 try
@@ -1898,7 +1900,7 @@ namespace ShoperSharp
                 }
             }
 
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1913,7 +1915,7 @@ namespace ShoperSharp
 
             }
 
-            if (Worker?.CancellationPending == false && !GlobalSettings.OnlyPricesUpdate)
+            if (Worker?.CancellationPending != true && !GlobalSettings.OnlyPricesUpdate)
             {
 
                 try
@@ -1927,7 +1929,7 @@ namespace ShoperSharp
                 }
 
             }
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1941,7 +1943,7 @@ namespace ShoperSharp
                 }
 
             }
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -1956,7 +1958,7 @@ namespace ShoperSharp
 
             }
 
-            if (Worker?.CancellationPending == false && !GlobalSettings.OnlyPricesUpdate && GlobalSettings.RemoveProductPhotos)
+            if (Worker?.CancellationPending != true && !GlobalSettings.OnlyPricesUpdate && GlobalSettings.RemoveProductPhotos)
             {
                 try
                 {
@@ -1972,7 +1974,7 @@ namespace ShoperSharp
                 }
             }
 
-            if (Worker?.CancellationPending == false && !GlobalSettings.OnlyPricesUpdate)
+            if (Worker?.CancellationPending != true && !GlobalSettings.OnlyPricesUpdate)
             {
                 try
                 {
@@ -1986,7 +1988,7 @@ namespace ShoperSharp
 
             }
             bool madeChanges = false;
-            if (Worker?.CancellationPending == false)
+            if (Worker?.CancellationPending != true)
             {
 
                 try
@@ -2069,10 +2071,10 @@ namespace ShoperSharp
                 }
                 else if (linkTw.TaxRate != null)
                 {
-                    // A rate matches when its value is equal or its name contains the whole-number
-                    // part. For example, TaxRate 8.00 looks for "8", which also matches a name
-                    // such as "18%", and the first match wins.
-                    var taxSelected = StawkiVat.Where(s => s.value == linkTw.TaxRate || s.name.Contains(((int)(linkTw.TaxRate)).ToString().Replace(".", ",").Replace(",0000", "").Replace(",000", "").Replace(",00", "").Replace(",0", ""))).FirstOrDefault();
+                    // A rate of equal value wins. Only when there is none is a name containing the
+                    // whole-number part taken; for example, TaxRate 8.00 looks for "8", which also
+                    // matches a name such as "18%", and the first such match wins.
+                    var taxSelected = StawkiVat.Where(s => s.value == linkTw.TaxRate).FirstOrDefault() ?? StawkiVat.Where(s => s.name.Contains(((int)(linkTw.TaxRate)).ToString().Replace(".", ",").Replace(",0000", "").Replace(",000", "").Replace(",00", "").Replace(",0", ""))).FirstOrDefault();
 
                     if (taxSelected != null)
                     {
@@ -2341,9 +2343,9 @@ namespace ShoperSharp
 
                 if(czasMatch == null)
                 {
-                    // Suffixes are stripped in order, so "24h" becomes "24" and "48 godz." becomes
-                    // "48" followed by a space. Trailing text like that then fails the match.
-                    var formated = linkTw.DeliveryTimeName.Trim().Replace("h", "").Replace("g.", "").Replace("g", "").Replace("godz.", "").Replace("godz", "");
+                    // The longest suffixes are stripped first, so "24h" becomes "24" and "48 godz."
+                    // becomes "48".
+                    var formated = linkTw.DeliveryTimeName.Trim().Replace("godz.", "").Replace("godz", "").Replace("g.", "").Replace("g", "").Replace("h", "").Trim();
 
                     czasMatch = SlownikCzasowDostawy.Where(x => x.hours.ToString() == formated).FirstOrDefault();
                 }
@@ -2664,9 +2666,9 @@ namespace ShoperSharp
                 // This is only the progress total: the number of extra images capped at MaxPhotos.
                 int ilezrobic = linkTw.ProductData.Images.Count < GlobalSettings.MaxPhotos ? linkTw.ProductData.Images.Count : GlobalSettings.MaxPhotos;
 
-                // The default image is always uploaded, without checking it against existing
-                // images, with order 1.
-                if (linkTw.ProductData.DefaultImage != null)
+                // The default image is uploaded with order 1, unless the shop already holds an
+                // image with the same bytes.
+                if (linkTw.ProductData.DefaultImage != null && !zdjeciaSklepu.Any(img => LinkFunctions.UnsafeCompare(img.Image, linkTw.ProductData.DefaultImage)))
                 {
                     OnPostepPrac(1, ilezrobic, "[" + product.code + "] " + linkTw.ProductData.Name + " - Dodawanie zdjęcia głównego");
 
@@ -2674,7 +2676,7 @@ namespace ShoperSharp
                     zdjecie.content = Convert.ToBase64String(linkTw.ProductData.DefaultImage);
                     zdjecie.product_id = product.product_id;
 
-                    zdjecie.order = licznikZdjecia;
+                    zdjecie.order = licznikZdjecia++;
                     zdjecie.translations.Add(GlobalSettings.LangCode, new product_image_translation() { name = linkTw.ProductData.Reference + " " + linkTw.ProductData.Name });
                     int idres = ImageManager.Add(zdjecie);
                     if (idres > 0)
@@ -2715,8 +2717,7 @@ namespace ShoperSharp
                         zdjecie.content = Convert.ToBase64String(linkTw.ProductData.Images[j]);
                         zdjecie.product_id = product.product_id;
 
-                        // The counter still holds 1 after the default image, so the first added
-                        // extra image also gets order 1.
+                        // The counter follows the default image, so extra images come after it.
                         zdjecie.order = licznikZdjecia++;
                         zdjecie.translations.Add(GlobalSettings.LangCode, new product_image_translation() { name = linkTw.ProductData.Reference + " " + linkTw.ProductData.Name });
                         int idres = ImageManager.Add(zdjecie);
@@ -2732,7 +2733,7 @@ namespace ShoperSharp
                 {
                     // Images are stored on linkTw only when there is a worker and no cancellation,
                     // so partial results from a cancelled run are not kept.
-                    if (Worker?.CancellationPending == false)
+                    if (Worker?.CancellationPending != true)
                     {
                         linkTw.ExistingImages = zdjeciaSklepu;
                     }
@@ -2996,9 +2997,9 @@ namespace ShoperSharp
                 if (linkComb.MinimalQuantity != null) combination.warn_level = (decimal?)linkComb.MinimalQuantity;
                 if (linkComb.Stock != null) combination.stock = (int)linkComb.Stock;
 
-                // Options are loaded only when the cache is empty, so a cache loaded for another
-                // group can make every lookup below fail.
-                if (OpcjeWariantowProduktow == null || (OpcjeWariantowProduktow != null && OpcjeWariantowProduktow.Count == 0)) PobierzOpcjeWariantowProduktow(group_id);
+                // Options are loaded when the cache holds none of this group, so a cache loaded for
+                // another group is replaced.
+                if (OpcjeWariantowProduktow == null || !OpcjeWariantowProduktow.Any(a => a.group_id == group_id)) PobierzOpcjeWariantowProduktow(group_id);
 
                 for (int i = 0; i < linkComb.FeaturesForOrder.Count; i++)
                 {

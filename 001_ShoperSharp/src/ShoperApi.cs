@@ -109,7 +109,7 @@ namespace ShoperSharp
             // address both produce the same API base. UrlShop is the same address with that path
             // removed.
             if (url.Contains("/webapi/rest/") == false)
-                UrlAPI = url + "/webapi/rest/";
+                UrlAPI = url.Replace("/webapi/rest", "") + "/webapi/rest/";
 
             UrlShop = url.Replace("/webapi/rest/", "").Replace("/webapi/rest", "");
 
@@ -118,8 +118,9 @@ namespace ShoperSharp
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
             RestClient client = new RestClient(UrlAPI);
             RestRequest request = new RestRequest("auth", Method.POST);
-            request.AddParameter("client_id", login, ParameterType.QueryString);
-            request.AddParameter("client_secret", password, ParameterType.QueryString);
+            // The credentials go in the form body of the POST, so they never appear in an address.
+            request.AddParameter("client_id", login, ParameterType.GetOrPost);
+            request.AddParameter("client_secret", password, ParameterType.GetOrPost);
 
             // Sleep once when the next call would reach the shop's per-minute quota. For example,
             // with ApiCallsLimit 10 and LastApiCalls 9, 9 + 1 >= 10, so the call waits WaitTime
@@ -164,8 +165,7 @@ namespace ShoperSharp
             // w zwróconym obiekcie został zwrócony token
             if (auth.access_token != null)
             {
-                // The credentials are stored only on success, because every later request sends
-                // them again along with the token.
+                // The credentials are stored only on success; later requests send the token alone.
                 Token = auth.access_token;
                 Login = login;
                 Password = password;
@@ -206,8 +206,6 @@ namespace ShoperSharp
             RestRequest request;
 
             request = new RestRequest(method + "/" + id.ToString());
-            request.AddParameter("client_id", Login, ParameterType.QueryString);
-            request.AddParameter("client_secret", Password, ParameterType.QueryString);
             request.AddParameter("access_token", Token, ParameterType.QueryString);
             request.Method = Method.GET;
 
@@ -301,8 +299,6 @@ namespace ShoperSharp
             RestRequest request;
 
             request = new RestRequest(method);
-            request.AddParameter("client_id", Login, ParameterType.QueryString);
-            request.AddParameter("client_secret", Password, ParameterType.QueryString);
             request.AddParameter("access_token", Token, ParameterType.QueryString);
             request.AddParameter("limit", GetListLimit);
             request.AddParameter("page", page);
@@ -452,8 +448,6 @@ namespace ShoperSharp
 
             // The id goes into the path, as method + "/" + id.
             request = new RestRequest(method + "/" + id.ToString(), Method.PUT);
-            request.AddParameter("client_id", Login, ParameterType.QueryString);
-            request.AddParameter("client_secret", Password, ParameterType.QueryString);
             request.AddParameter("access_token", Token, ParameterType.QueryString);
             // With RestSharp's RequestBody parameter, the name sets the content type and the value
             // is the raw JSON body.
@@ -501,7 +495,7 @@ namespace ShoperSharp
                     result.StatusCode == System.Net.HttpStatusCode.MethodNotAllowed ||
                     result.StatusCode == System.Net.HttpStatusCode.Forbidden ||
                     result.StatusCode == System.Net.HttpStatusCode.NotFound ||
-                    (int)result.StatusCode == 0)
+                    (int)result.StatusCode == 0 || (int)result.StatusCode >= 400)
                 {
                     if (result.ErrorMessage != null)
                         throw new Exception(result.ErrorMessage);
@@ -510,7 +504,7 @@ namespace ShoperSharp
                     var error = jsonSerializer.Deserialize<error_response>(result.Content);
                     throw new Exception(error.error + ", " + error.error_description);
                 }
-                // Any status that is not 429 and not in the error list counts as success.
+                // Only a status below 400 that is not 429 counts as success.
                 return true;
 
             }
@@ -552,8 +546,6 @@ namespace ShoperSharp
             RestRequest request;
 
             request = new RestRequest(method, Method.POST);
-            request.AddParameter("client_id", Login, ParameterType.QueryString);
-            request.AddParameter("client_secret", Password, ParameterType.QueryString);
             request.AddParameter("access_token", Token, ParameterType.QueryString);
             request.AddParameter("application/json", bodyInJson, ParameterType.RequestBody);
 
@@ -652,8 +644,6 @@ namespace ShoperSharp
             RestRequest request;
 
             request = new RestRequest(method + "/" + id.ToString(), Method.DELETE);
-            request.AddParameter("client_id", Login, ParameterType.QueryString);
-            request.AddParameter("client_secret", Password, ParameterType.QueryString);
             request.AddParameter("access_token", Token, ParameterType.QueryString);
 
             if ((LastApiCalls + 1) >= ApiCallsLimit)
@@ -699,7 +689,7 @@ namespace ShoperSharp
                     result.StatusCode == System.Net.HttpStatusCode.MethodNotAllowed ||
                     result.StatusCode == System.Net.HttpStatusCode.Forbidden ||
                     result.StatusCode == System.Net.HttpStatusCode.NotFound ||
-                    (int)result.StatusCode == 0)
+                    (int)result.StatusCode == 0 || (int)result.StatusCode >= 400)
                 {
                     if (result.ErrorMessage != null)
                         throw new Exception(result.ErrorMessage);
@@ -708,8 +698,7 @@ namespace ShoperSharp
                     var error = jsonSerializer.Deserialize<error_response>(result.Content);
                     throw new Exception(error.error + ", " + error.error_description);
                 }
-                // Same rule as update: anything not 429 and not listed as an error is treated as
-                // deleted.
+                // Same rule as update: only a status below 400 that is not 429 counts as deleted.
                 return true;
             }
             if (lastMess != "")

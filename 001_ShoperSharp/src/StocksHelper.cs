@@ -31,10 +31,9 @@ namespace ShoperSharp
 		public ProductStocksManager ProductStocksManager;
 
 		/// <summary>
-		/// Static, so every instance shares it and the latest constructor call replaces it for all
-		/// of them.
+		/// Each helper keeps the connection it was created with.
 		/// </summary>
-		private static Executor executor = new Executor();
+		private Executor executor = new Executor();
 
 		private List<product_stocks> Stany = new List<product_stocks>();
 		private List<product_stocks> StanyDoZmiany = new List<product_stocks>();
@@ -203,7 +202,7 @@ namespace ShoperSharp
 				{
 
 
-					product_stocks? gs = ZnajdzStan(pz.product_id);
+					product_stocks? gs = ZnajdzStan(pz.product_id, pz.stock_id);
 
 					if (gs != null)
 					{

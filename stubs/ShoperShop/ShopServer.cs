@@ -26,6 +26,10 @@ namespace ShoperShop
         public string ClientId { get; private set; }
         public string ClientSecret { get; private set; }
         public int ApiLimit { get; private set; }
+        /// <summary>
+        /// Method, path and query of every request, in the order they came.
+        /// </summary>
+        public readonly List<string> Zapytania = new List<string>();
 
         readonly HttpListener listener = new HttpListener();
         readonly ShopStore store;
@@ -83,6 +87,7 @@ namespace ShoperShop
             string typ = "application/json; charset=utf-8";
             lock (blokada)
             {
+                Zapytania.Add(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery);
                 try
                 {
                     odp = Odpowiedz(ctx.Request, ref typ);
@@ -132,8 +137,13 @@ namespace ShoperShop
             if (zasob == "auth" && sciezka.Length == 3)
             {
                 if (req.HttpMethod != "POST") throw new ShopError(405, "method_not_allowed", "Użyj POST");
-                zapytanie.TryGetValue("client_id", out string id);
-                zapytanie.TryGetValue("client_secret", out string haslo);
+                // The credentials come as a form in the body, or in the query string.
+                var formularz = zapytanie;
+                if (req.HasEntityBody)
+                    using (var r = new StreamReader(req.InputStream, Encoding.UTF8))
+                        formularz = Zapytanie(r.ReadToEnd());
+                formularz.TryGetValue("client_id", out string id);
+                formularz.TryGetValue("client_secret", out string haslo);
                 if (id != ClientId || haslo != ClientSecret)
                     throw new ShopError(401, "unauthorized_client", "Niepoprawny client_id lub client_secret");
                 string token = Guid.NewGuid().ToString("N");

@@ -23,14 +23,12 @@ namespace ShoperSharp.Managers
             List = shoperConn.RequestForGetList<currencies>("currencies", null);
             return List;
         }
-        public attributes Get(int id)
+        public currencies Get(int id)
         {
             if (id < 1)
                 throw ShoperExceptions.NoIdForGet;
 
-            // Reads "currencies" but deserializes into the attributes type, as the return type
-            // declares.
-            return shoperConn.RequestForGetById<attributes>("currencies", id);
+            return shoperConn.RequestForGetById<currencies>("currencies", id);
         }
         /// <summary>
         /// False when List is null or empty, so it only shows that the last GetAll returned rows.

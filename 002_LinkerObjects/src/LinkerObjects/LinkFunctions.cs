@@ -202,14 +202,13 @@ namespace LinkerObjects
                 if (DateTime.Now >= start && sum > 0 && idx <= sum)
                 {
                     double passedSecconds = DateTime.Now.Subtract(start).TotalSeconds;
-                    // With idx equal to 0 the rate is zero, so the estimate is zero. Zero elapsed
-                    // seconds causes a decimal division by zero, which is caught and becomes
-                    // "---".
+                    // Zero elapsed seconds, or idx equal to 0 and so a zero rate, causes a decimal
+                    // division by zero, which is caught and becomes "---".
                     decimal percentsPerSec = (((decimal)idx) / sum * 100) / (decimal)passedSecconds;
-                    // The remaining count is multiplied by the rate in percent per second, and the
-                    // product is used as seconds. For example, 50 of 100 done in 10s gives a rate
-                    // of 5 and 50 remaining, so 250 seconds.
-                    diff = (decimal)(sum - idx) * percentsPerSec;
+                    // The remaining percent is divided by the rate in percent per second. For
+                    // example, 50 of 100 done in 10s gives a rate of 5 and 50% remaining, so 10
+                    // seconds.
+                    diff = (100 - ((decimal)idx) / sum * 100) / percentsPerSec;
                 }
                 TimeSpan t = TimeSpan.FromSeconds((double)diff);
                 return string.Format("{0:D1}d {1:D2}g {2:D2}m {3:D2}s", t.Days, t.Hours, t.Minutes, t.Seconds);
