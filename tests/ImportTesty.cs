@@ -175,9 +175,9 @@ namespace Tests
             string kod = ImportujWariant(h);
             products produkt = h.Products.CzyIstnieje(kod, EFindBy.KodProduktu);
 
-            // UsunGrupyWariantowWorker_DoWork: every group named "el…", the stocks of its products
+            // UsunGrupyWariantowWorker_DoWork: every group named "eL_…", the stocks of its products
             // but each product's base stock, then the group itself.
-            var grupy = h.Products.optGroupsManager.GetAll().Where(g => g.translations.Values.Any(t => t.name.ToLower().StartsWith("el"))).ToList();
+            var grupy = h.Products.optGroupsManager.GetAll().Where(g => g.translations.Values.Any(t => t.name.StartsWith("eL_"))).ToList();
             foreach (option_groups grupa in grupy)
             {
                 foreach (products p in h.Products.ProductsManager.GetByGroupID(grupa.group_id))
@@ -301,6 +301,11 @@ namespace Tests
             Assert.Equal(new[] { "Sklep 1", "Sklep 2" }, p.ProfileLista.Select(x => x.Nazwa));
             Assert.Equal("1234563218", p.ProfileLista[0].Licencja_NIP);
             Assert.True(p.ProfileLista[0].Glowny);
+
+            // The stock and order settings load and save through the same manager.
+            Manager.Zapisz(Manager.Wczytaj(typeof(Stany)));
+            Assert.IsType<Stany>(Manager.Wczytaj(typeof(Stany)));
+            Assert.IsType<Zamowienia>(Manager.Wczytaj(typeof(Zamowienia)));
         }
     }
 }

@@ -126,7 +126,8 @@ public static class ApiZenrilor
 
     public static bool WyslijSugestie(string tresc, string wersja, string rodzaj, string erp, string sklep, string nip = "", string www = "", string email = "", string telefon = "", string kategoria = "")
         {
-        string api = "z=1&msg=" + tresc + "&v=" + wersja + "&r=" + rodzaj + "&s=" + sklep + "&e=" + erp + "&n=" + FormatujNip(nip) + "&d=" + FormatujWWW(www) + "&em=" + email + "&tel=" + telefon + "&kat=" + kategoria;
+        // Every value is URL-encoded, so '&', '#', '+' and Polish letters reach the server as typed.
+        string api = "z=1&msg=" + WebUtility.UrlEncode(tresc) + "&v=" + WebUtility.UrlEncode(wersja) + "&r=" + WebUtility.UrlEncode(rodzaj) + "&s=" + WebUtility.UrlEncode(sklep) + "&e=" + WebUtility.UrlEncode(erp) + "&n=" + WebUtility.UrlEncode(FormatujNip(nip)) + "&d=" + WebUtility.UrlEncode(FormatujWWW(www)) + "&em=" + WebUtility.UrlEncode(email) + "&tel=" + WebUtility.UrlEncode(telefon) + "&kat=" + WebUtility.UrlEncode(kategoria);
 
         string wynik = "";
         HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://api.license-service.example/wsEcomm.php?" + api);
@@ -183,7 +184,8 @@ public static class ApiZenrilor
             {
             string api = "l=1&d=" + www + "&n=" + nip + "&d=" + www + "&op=" + operacja + "&msg=" + tresc + "&v=" + UstawieniaGlobalne.Wersja + "&r=STD&s=shoper&e=gt";
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://api.license-service.example/wsEcomm.php?" + api);
-            await request.GetResponseAsync();
+            // The response is disposed at once, which frees its connection for later requests.
+            using (await request.GetResponseAsync()) { }
             }
         catch (Exception)
             {

@@ -33,9 +33,9 @@ namespace valdeVex
             string output = inputUrl.Replace(" ", "");
             output = output.Trim();
 
-            if (output.Length > 7)
+            if (output.Length > 0)
             {
-                if (output.Substring(0, 7).ToLower().Contains("http://") == false && (output.Substring(0, 8).ToLower().Contains("https://") == false))
+                if (output.ToLower().StartsWith("http://") == false && output.ToLower().StartsWith("https://") == false)
                 {
                     output = "http://" + output;
                 }
@@ -118,10 +118,10 @@ namespace valdeVex
            
             if (string.IsNullOrWhiteSpace(wartoscPobrana) == false)
             {
-                // Uses CurrentUICulture, not CurrentCulture. Under a culture with a comma
-                // separator, "12.50 PLN" becomes "12,50". Null or blank input is returned
-                // unchanged.
-                string separator = System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.NumberDecimalSeparator;
+                // Uses CurrentCulture, as decimal.TryParse does. Under a culture with a comma
+                // separator, "12.50 PLN" becomes "12,50". The text is upper-cased before the
+                // currency suffixes are removed. Null or blank input is returned unchanged.
+                string separator = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                 return wartoscPobrana.Replace(".", separator)
                     .Trim()
                     .Replace(" ", "")
@@ -129,7 +129,7 @@ namespace valdeVex
                     .Replace("PLN", "")
                     .Replace("USD", "")
                     .Replace("EUR", "")
-                    .Replace("zł", "")
+                    .Replace("ZŁ", "")
                     .Replace("%", "");
             }
             else

@@ -964,15 +964,16 @@ namespace valdeVex
                             listaJM.Add(listaTw[i].ProductData.Unity);
                         }
                     }
-                    for (int j = 0; j < listaTw[i].Combinations.Count; j++)
+                }
+                // Combination units are collected whether or not the product has its own.
+                for (int j = 0; j < listaTw[i].Combinations.Count; j++)
+                {
+                    linkComb = listaTw[i].Combinations[j];
+                    if (!string.IsNullOrWhiteSpace(linkComb.ProductData.Unity) && listaJM.Where(p => p.ToLower() == linkComb.ProductData.Unity.ToLower()).FirstOrDefault() == null)
                     {
-                        linkComb = listaTw[i].Combinations[j];
-                        if (listaJM.Where(p => p.ToLower() == linkComb.ProductData.Unity.ToLower()).FirstOrDefault() == null)
+                        if (listaTw[i].Combinations[j].ProductData.Unity != "")
                         {
-                            if (listaTw[i].Combinations[j].ProductData.Unity != "")
-                            {
-                                listaJM.Add(listaTw[i].Combinations[j].ProductData.Unity);
-                            }
+                            listaJM.Add(listaTw[i].Combinations[j].ProductData.Unity);
                         }
                     }
                 }

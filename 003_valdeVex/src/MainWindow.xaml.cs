@@ -242,13 +242,10 @@ namespace valdeVex
 
                     try
                     {
-                        // Versions are compared as their digits with the dots removed, scaled up
-                        // to four digits. For example, "1.1.1" gives 111 and then 1110, while
-                        // "1.2.0" gives 120 and then 1200, so that version counts as newer.
-                        int nasza = int.Parse("1.1.1".Replace(".", ""));
-                        if (nasza < 1000) nasza *= 10;
-                        int inna = int.Parse(innfoLista[0].Replace(".", ""));
-                        if (inna < 1000) inna *= 10;
+                        // Versions are compared part by part, so "1.1.10" counts as newer than
+                        // "1.1.9" and "1.2.0" as newer than "1.1.1".
+                        Version nasza = new Version("1.1.1");
+                        Version inna = new Version(innfoLista[0]);
 
                         if (inna == nasza)
                         {
@@ -342,15 +339,12 @@ namespace valdeVex
 
                 }
 
-                // At this point StatusPolaczeniaShoper still holds the state from before this
-                // connect, because it is set to Polaczony only further down. For a first
-                // connection the saved SHOP_SkonfigurowanoPolaczenie flag is therefore false. The
-                // save at the end of this method runs only on a real click and records the new
-                // state.
-                UI_ZapiszDomyslne();
                 labelStatusPolaczeniaAPI.Content = "Połączono";
                 labelStatusExpAPI.Content = "Połączono";
                 UstawieniaGlobalne.StatusPolaczeniaShoper = EStatusPolaczeniaShoper.Polaczony;
+                // Saved once the status is Polaczony, so SHOP_SkonfigurowanoPolaczenie records the
+                // connection also when it was made at start-up.
+                UI_ZapiszDomyslne();
                 ZmienExpanderNaZielono(expanderPolaczenieAPI);
 
                 // The licence is checked again because the lookup depends on the shop address just
@@ -867,6 +861,17 @@ namespace valdeVex
                                 // the previous key, and the explicit check below then uses this
                                 // profile's key.
                                 buttonPolaczZeSklepem_Click(null, null);
+                            }
+                            else
+                            {
+                                // A profile saved without a connection keeps nothing of the previous
+                                // shop.
+                                UstawieniaGlobalne.ShoperHelper = null;
+                                UstawieniaGlobalne.StatusPolaczeniaShoper = EStatusPolaczeniaShoper.Niepolaczony;
+                                labelStatusPolaczeniaAPI.Content = "Brak połączenia";
+                                labelStatusExpAPI.Content = "Brak połączenia";
+                                Towary_Kategorie.UstawKategorieZeSklepu(null);
+                                Towary_Kategorie.BudujDrzewko();
                             }
                             textBoxNazwaProfilu.Text = selectedProfil.Nazwa;
                             textBoxKlucz.Text = selectedProfil.Licencja_Klucz;

@@ -162,6 +162,7 @@ namespace valdeVex
                 PromocjaOd,
                 PromocjaDo,
                 ProduktDnia,
+                ProduktPowiazany,
                 WariantDla,
                 WariantCecha,
                 Dlugosc,
@@ -174,7 +175,7 @@ namespace valdeVex
                 Stan
             }.OrderBy(x => x.NazwaWyswietlana).ToList();
             // Inserted after sorting so "---" stays at index 0 whatever the other names sort to.
-            // With the 48 sorted fields, the result has 49 entries.
+            // With the 49 sorted fields, the result has 50 entries.
             lista.Insert(0, Pomin);
             return lista;
         }

@@ -27,7 +27,7 @@ namespace valdeVex
                 if (_WybranePole != value)
                 {
                     _WybranePole = value;
-                    FirePropertyChanged("ExcelCol");
+                    FirePropertyChanged(nameof(WybranePole));
                 }
             }
         }
@@ -43,7 +43,7 @@ namespace valdeVex
                 if (_ListaPolTw != value)
                 {
                     _ListaPolTw = value;
-                    FirePropertyChanged("PolaTw");
+                    FirePropertyChanged(nameof(ListaPolTw));
                 }
             }
         }

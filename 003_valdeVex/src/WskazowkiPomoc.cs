@@ -245,9 +245,11 @@ namespace valdeVex
             Storyboard.SetTargetProperty(firstAnimation, new PropertyPath("(TextBlock.Background).(SolidColorBrush.Color)"));
             firstStoryboard.Begin();
 
-            // Goes from the opaque colour back to transparent over 300 ms. With the default
-            // HoldEnd fill, the background stays transparent afterwards.
+            // Starts when the first one ends and goes from the opaque colour back to transparent
+            // over 300 ms. With the default HoldEnd fill, the background stays transparent
+            // afterwards.
             ColorAnimation firstAnimation2 = new ColorAnimation();
+            firstAnimation2.BeginTime = TimeSpan.FromMilliseconds(300);
             firstAnimation2.From = (Color)ColorConverter.ConvertFromString("#FFE0EA12");
             firstAnimation2.To = (Color)ColorConverter.ConvertFromString("#00ffea00");
             firstAnimation2.Duration = TimeSpan.FromMilliseconds(300);

@@ -201,13 +201,16 @@ namespace valdeVex
 
 
 
-                // These fields are copied even when the extra part is off, so whatever the boxes
-                // hold is sent.
-                nowa.Email = textBoxEmail.Text;
-                nowa.Imie_Nazwisko = textBoxImieNazwisko.Text;
-                nowa.Stanowisko = textBoxStanowisko.Text;
-                nowa.Firma = textBoxFirma.Text;
-                nowa.Zgoda = checkBoxZgodaNaPublikacje.IsChecked.Value;
+                // These fields are copied only with the extra part on; the short form sends them
+                // empty.
+                if (checkBoxDuzaAnkieta.IsChecked.Value)
+                {
+                    nowa.Email = textBoxEmail.Text;
+                    nowa.Imie_Nazwisko = textBoxImieNazwisko.Text;
+                    nowa.Stanowisko = textBoxStanowisko.Text;
+                    nowa.Firma = textBoxFirma.Text;
+                    nowa.Zgoda = checkBoxZgodaNaPublikacje.IsChecked.Value;
+                }
 
                 if (ApiZenrilor.WyslijAnkiete(nowa))
                 {

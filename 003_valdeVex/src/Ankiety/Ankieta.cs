@@ -1,3 +1,5 @@
+using System.Net;
+
 namespace valdeVex.Ankiety
 {
     public class Ankieta
@@ -59,33 +61,34 @@ namespace valdeVex.Ankiety
         public string Pobierz_DaneDlaAPI()
         {
 
-            // Values are appended exactly as they are, and a null string becomes empty. For
-            // example, a score of 4 with no note gives "p1=4&p1n=".
-            string opis = "p1="+this.Wygoda_UI.ToString() + "&p1n=" + this.Wygoda_UI_Note;
-            opis += "&p2=" + this.Obsluga_UI.ToString() + "&p2n=" + this.Obsluga_UI_Note;
-            opis += "&p3=" + this.Support.ToString() + "&p3n=" + this.Support_Note;
-            opis += "&p4=" + this.Zrozumialosc_UI.ToString() + "&p4n=" + this.Zrozumialosc_UI_Note;
+            // Texts typed by the user are URL-encoded, and a null string becomes empty. For
+            // example, a score of 4 with no note gives "p1=4&p1n=", and the note "A&B" gives
+            // "p1n=A%26B".
+            string opis = "p1="+this.Wygoda_UI.ToString() + "&p1n=" + WebUtility.UrlEncode(this.Wygoda_UI_Note);
+            opis += "&p2=" + this.Obsluga_UI.ToString() + "&p2n=" + WebUtility.UrlEncode(this.Obsluga_UI_Note);
+            opis += "&p3=" + this.Support.ToString() + "&p3n=" + WebUtility.UrlEncode(this.Support_Note);
+            opis += "&p4=" + this.Zrozumialosc_UI.ToString() + "&p4n=" + WebUtility.UrlEncode(this.Zrozumialosc_UI_Note);
 
-            opis += "&p5=" + this.Synchro_Tw.ToString() + "&p5n=" + this.Synchro_Tw_Note;
-            opis += "&p6=" + this.Synchro_Stany.ToString() + "&p6n=" + this.Synchro_Stany_Note;
-            opis += "&p7=" + this.Synchro_Zam.ToString() + "&p7n=" + this.Synchro_Zam_Note;
+            opis += "&p5=" + this.Synchro_Tw.ToString() + "&p5n=" + WebUtility.UrlEncode(this.Synchro_Tw_Note);
+            opis += "&p6=" + this.Synchro_Stany.ToString() + "&p6n=" + WebUtility.UrlEncode(this.Synchro_Stany_Note);
+            opis += "&p7=" + this.Synchro_Zam.ToString() + "&p7n=" + WebUtility.UrlEncode(this.Synchro_Zam_Note);
 
-            opis += "&p8=" + this.Cena.ToString() + "&p8n=" + this.Cena_Note;
-            opis += "&p9=" + this.Wspomaganie_Pracy.ToString() + "&p9n=" + this.Wspomaganie_Pracy_Note;
+            opis += "&p8=" + this.Cena.ToString() + "&p8n=" + WebUtility.UrlEncode(this.Cena_Note);
+            opis += "&p9=" + this.Wspomaganie_Pracy.ToString() + "&p9n=" + WebUtility.UrlEncode(this.Wspomaganie_Pracy_Note);
 
             // Booleans are sent as 1 or 0.
-            opis += "&p10=" + (this.Uzywa_Innych ? "1" : "0") + "&p10n=" + this.Uzywa_Innych_Note;
-            opis += "&p11=" + this.Skad_Znaja;
+            opis += "&p10=" + (this.Uzywa_Innych ? "1" : "0") + "&p10n=" + WebUtility.UrlEncode(this.Uzywa_Innych_Note);
+            opis += "&p11=" + WebUtility.UrlEncode(this.Skad_Znaja);
 
-            opis += "&p12=" + this.Ocena_Ogolna.ToString() + "&p12n=" + this.Opinia;
+            opis += "&p12=" + this.Ocena_Ogolna.ToString() + "&p12n=" + WebUtility.UrlEncode(this.Opinia);
 
-            opis += "&p13n=" + this.Wybrane_Poniewaz;
+            opis += "&p13n=" + WebUtility.UrlEncode(this.Wybrane_Poniewaz);
 
-            opis += "&em=" + this.Email;
-            opis += "&in=" + this.Imie_Nazwisko;
+            opis += "&em=" + WebUtility.UrlEncode(this.Email);
+            opis += "&in=" + WebUtility.UrlEncode(this.Imie_Nazwisko);
 
-            opis += "&st=" + this.Stanowisko;
-            opis += "&fir=" + this.Firma;
+            opis += "&st=" + WebUtility.UrlEncode(this.Stanowisko);
+            opis += "&fir=" + WebUtility.UrlEncode(this.Firma);
 
             opis += "&zg=" + (this.Zgoda ? "1" : "0");
 

@@ -39,7 +39,6 @@ namespace valdeVex.Towary
         /// Categories parsed from the file, deduplicated by name at every level.
         /// </summary>
         private List<KategoriaDrzewka> kategorieWczytane = new List<KategoriaDrzewka>();
-        private OleDbConnection excelConn;
 
         /// <summary>
         /// Set whenever links change in this view and cleared when an upload starts.
@@ -753,16 +752,21 @@ namespace valdeVex.Towary
 
                                                                 }
                                                             }
+                                                            i_sub5++;
                                                         }
                                                     }
+                                                    i_sub4++;
                                                 }
                                             }
+                                            i_sub3++;
                                         }
                                     }
 
+                                    i_sub2++;
                                 }
                             }
 
+                            i_sub1++;
                         }
                     }
 
@@ -797,6 +801,10 @@ namespace valdeVex.Towary
             buttonWyslijKategorie.Content = "WYŚLIJ DO SKLEPU";
             UI_ZmienStatus(true);
             progressBarPowiazania.Value = 100;
+            if (e.Error != null)
+            {
+                FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("Błąd podczas wysyłania kategorii: " + e.Error.Message, ERodzajInfo.Blad));
+            }
             FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga("Zakończono", ERodzajInfo.InformacjaPogrubioneCzerwone));
 
             buttonOdswiezKat_Click(null, null);
@@ -938,8 +946,11 @@ namespace valdeVex.Towary
 
                     buttonWczytajArkusz.IsEnabled = true;
 
-                    if (openFileDialog.OpenFile() != null)
+                    Stream wybranyPlik = openFileDialog.OpenFile();
+                    if (wybranyPlik != null)
                     {
+                        // The stream only shows that the file opens; the loaders open it themselves.
+                        wybranyPlik.Dispose();
                         // The sheet list is emptied so the loader refills it from the new file.
                         // The loaders add sheet names only to an empty list.
                         comboBoxArkusze.Items.Clear();
@@ -1045,6 +1056,8 @@ namespace valdeVex.Towary
         private void wczytajXLS(string source, bool wyswietlajMessageBox = true)
         {
             DataTable dtSheet = null;
+            // Each call, the nested one too, holds its own connection and closes it in finally.
+            OleDbConnection excelConn = null;
             try
             {
                 string connString = null;
@@ -1085,6 +1098,10 @@ namespace valdeVex.Towary
                 {
                     System.Windows.MessageBox.Show(e.Message);
                 }
+            }
+            finally
+            {
+                excelConn?.Dispose();
             }
         }
 
@@ -1364,7 +1381,7 @@ namespace valdeVex.Towary
         {
             if (!e.Data.GetDataPresent("myFormat") || sender == e.Source)
             {
-                e.Effects = DragDropEffects.Move;
+                e.Effects = DragDropEffects.None;
             }
         }
 
@@ -1381,9 +1398,9 @@ namespace valdeVex.Towary
                         KategoriaDrzewka kP = ZnajdzKategorie(pD.IdKategoriiDrzewka);
                         if (kP != null)
                         {
-                            // The link is matched by Wartosc only, and only the first match in the
+                            // The link is matched by Wartosc and kind, and only the first match in the
                             // owning category is removed.
-                            int index = kP.Powiazania.FindIndex(p => p.Wartosc == pD.Wartosc);
+                            int index = kP.Powiazania.FindIndex(p => p.Wartosc == pD.Wartosc && p.Rodzaj == pD.Rodzaj);
                             if (index >= 0)
                             {
                                 kP.Powiazania.RemoveAt(index);

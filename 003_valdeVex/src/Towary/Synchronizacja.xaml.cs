@@ -129,6 +129,8 @@ namespace valdeVex.Towary
                 UI_UstawStatus( false );
 
                 UstawieniaGlobalne.ShoperHelper.Products.OnPostepPrac += ShopAPI_OnPostepPrac;
+                // The delegate is static, so the handler of an earlier run is taken off first.
+                FileReader.OnPostepPracZOpisem -= ShopAPI_OnPostepPrac;
                 FileReader.OnPostepPracZOpisem += ShopAPI_OnPostepPrac;
 
                 FileReader.Worker = impToShoperWorker;
@@ -391,11 +393,11 @@ namespace valdeVex.Towary
               {
                 if (linkTw.ProductData.FeaturesForOrder?.Count > 0 && (pStock == null))
                 {
-                  DodajWariant( linkTw.ProductData );
                   if (linkTw.ProductData.PriceSell == 0)
                   {
                     throw new Exception( "Pobrana cena sprzedaży produktu wynosi 0. Aby dodać produkt do Shopera musi mieć wartość większą od 0." );
                   }
+                  DodajWariant( linkTw.ProductData );
                   zrob = false;
                 }
               }
@@ -864,8 +866,6 @@ namespace valdeVex.Towary
 
     #region wczytywanie plików do importu i schematu
 
-    private OleDbConnection excelConn;
-
     private void buttonPrzegladaj_Click( object sender, RoutedEventArgs e )
     {
       OpenFileDialog openFileDialog1 = new OpenFileDialog();
@@ -882,8 +882,11 @@ namespace valdeVex.Towary
 
           buttonWczytajArkusz.IsEnabled = true;
           
-          if( openFileDialog1.OpenFile() != null )
+          Stream wybranyPlik = openFileDialog1.OpenFile();
+          if( wybranyPlik != null )
           {
+            // The stream only shows that the file opens; the loaders open it themselves.
+            wybranyPlik.Dispose();
             // The loaders fill the sheet list only while it is empty, so it is cleared here for
             // the new file.
             comboBoxArkusze.Items.Clear();
@@ -992,6 +995,11 @@ namespace valdeVex.Towary
     //zapisuje schemat do pliku
     private void zapiszSchematButton_Click( object sender, RoutedEventArgs e )
     {
+      // Without a loaded schema there is nothing to save.
+      if( SchematNaDgv == null || SchematNaDgv.Count == 0 )
+      {
+        return;
+      }
       //zapisz plik z separatorem ;
       string plikTekst = "";
 
@@ -1003,7 +1011,7 @@ namespace valdeVex.Towary
         plikTekst += "\"" + SchematNaDgv.ElementAt( i ).WybranePole.PoleSchematu.ToString() + "\";";
 
       }
-      // This needs at least one row. With an empty grid the string is empty and Remove(-1) throws.
+      // The check above leaves at least one row, so there is a semicolon to remove.
       plikTekst = plikTekst.Remove( plikTekst.Length - 1 ); //usuwa semikolon z konca
 
       //Zapisz schemat jako plik txt
@@ -1168,6 +1176,8 @@ namespace valdeVex.Towary
     private void wczytajXLS( string source, bool wyswietlajMessageBox = true )
     {
       DataTable  excelSchema = null;
+      // Each call, the nested one too, holds its own connection and closes it in finally.
+      OleDbConnection excelConn = null;
       try
       {
         string conStr = null;
@@ -1214,6 +1224,10 @@ namespace valdeVex.Towary
         {
           MessageBox.Show( ex.Message );
         }
+      }
+      finally
+      {
+        excelConn?.Dispose();
       }
     }
 
@@ -1535,8 +1549,8 @@ namespace valdeVex.Towary
         try
         {
           // The name prefix is the only test. Any group with a translation whose name starts with
-          // "el", ignoring case, is selected.
-          List<option_groups> grupyWariantowDoUsuniecia = UstawieniaGlobalne.ShoperHelper.Products.optGroupsManager.GetAll().Where( g => g.translations.Values.Any( t => t.name.ToLower().StartsWith( "el" ) ) ).ToList();
+          // "eL_", the prefix the importer gives its own groups, is selected.
+          List<option_groups> grupyWariantowDoUsuniecia = UstawieniaGlobalne.ShoperHelper.Products.optGroupsManager.GetAll().Where( g => g.translations.Values.Any( t => t.name.StartsWith( "eL_" ) ) ).ToList();
 
           usunGrupyWariantowWorker.ReportProgress( -1, new WiadomoscLoga( "Znaleziono " + grupyWariantowDoUsuniecia.Count + " grup wariantów do usunięcia.", ERodzajInfo.Event ) );
 
@@ -1559,10 +1573,8 @@ namespace valdeVex.Towary
                   // deleted only after its products' variants.
                   if( produkt.stock.stock_id != wariant.stock_id ) //nie usuwam wariantu bazowego produktu
                   {
-                    // First throws when the product has no translation for GlobalSettings.LangID.
-                    // That exception is outside the inner try, so the rest of this group is
-                    // skipped and the group's catch logs it.
-                    string nazwaWariantu = $"({wariant.code}) {produkt.translations.Values.Where( t => t.lang_id == GlobalSettings.LangID ).First()?.name}";
+                    // A product without a translation for GlobalSettings.LangID gives an empty name.
+                    string nazwaWariantu = $"({wariant.code}) {produkt.translations.Values.Where( t => t.lang_id == GlobalSettings.LangID ).FirstOrDefault()?.name}";
 
                     try
                     {
