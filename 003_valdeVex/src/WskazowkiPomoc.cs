@@ -246,8 +246,8 @@ namespace valdeVex
             firstStoryboard.Begin();
 
             // Starts when the first one ends and goes from the opaque colour back to transparent
-            // over 300 ms. With the default HoldEnd fill, the background stays transparent
-            // afterwards.
+            // over 300 ms. It is composed after the first, so the fade-in keeps running until then;
+            // with the default HoldEnd fill, the background stays transparent afterwards.
             ColorAnimation firstAnimation2 = new ColorAnimation();
             firstAnimation2.BeginTime = TimeSpan.FromMilliseconds(300);
             firstAnimation2.From = (Color)ColorConverter.ConvertFromString("#FFE0EA12");
@@ -257,7 +257,7 @@ namespace valdeVex
             firstStoryboard2.Children.Add(firstAnimation2);
             Storyboard.SetTarget(firstAnimation2, tb);
             Storyboard.SetTargetProperty(firstAnimation2, new PropertyPath("(TextBlock.Background).(SolidColorBrush.Color)"));
-            firstStoryboard2.Begin();
+            firstStoryboard2.Begin(tb, HandoffBehavior.Compose);
         }
     }
 }
