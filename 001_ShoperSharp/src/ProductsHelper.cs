@@ -661,11 +661,11 @@ namespace ShoperSharp
         public option_groups DodajGrupeWariantow(string name)
         {
             option_groups newGroup = new option_groups();
-            option_groups_translation newgeTranslation = new option_groups_translation();
-            newgeTranslation.lang_id = GlobalSettings.LangID;
-            newgeTranslation.name = name;
+            option_groups_translation newGroupTranslation = new option_groups_translation();
+            newGroupTranslation.lang_id = GlobalSettings.LangID;
+            newGroupTranslation.name = name;
             // The group is created with one translation in the configured language only.
-            newGroup.translations.Add(GlobalSettings.LangCode, newgeTranslation);
+            newGroup.translations.Add(GlobalSettings.LangCode, newGroupTranslation);
 
             int addResult = optGroupsManager.Add(newGroup);
             if (addResult > 0)
@@ -2421,7 +2421,7 @@ namespace ShoperSharp
                     #region Ustawianie Cen
                     // Net prices are converted to gross and rounded to 2 places. For example,
                     // 100.00 net at 23 gives 100 × 1.23 = 123.00.
-                    if (linkTw.PriceSell != null) product.stock.price = Math.Round((decimal)(linkTw.PriceSell.Value * ((linkTw.TaxRate.Value / 100) + 1)), 2);
+                    if (linkTw.PriceSell != null) product.stock.price = Math.Round(linkTw.PriceSell.Value * ((linkTw.TaxRate.Value / 100) + 1), 2);
                     if (linkTw.PriceSell2 != null) product.stock.price_wholesale = Math.Round((decimal)(linkTw.PriceSell2 * ((linkTw.TaxRate / 100) + 1)), 2);
                     if (linkTw.PriceSell3 != null) product.stock.price_special = Math.Round((decimal)(linkTw.PriceSell3 * ((linkTw.TaxRate / 100) + 1)), 2);
                     #endregion
@@ -2539,10 +2539,10 @@ namespace ShoperSharp
                         if (lastMainCategory != null && lastMainCategory > 0)
                         {
 
-                            var tojd = product.categories.FindIndex(x => x == lastMainCategory.Value);
+                            var indeksStarejGlownej = product.categories.FindIndex(x => x == lastMainCategory.Value);
 
-                            if (tojd > -1)
-                                product.categories.RemoveAt(tojd);
+                            if (indeksStarejGlownej > -1)
+                                product.categories.RemoveAt(indeksStarejGlownej);
                         }
 
                     }
@@ -2994,7 +2994,7 @@ namespace ShoperSharp
                 combination.ean = linkComb.BarCodes.Count > 0 ? linkComb.BarCodes[0] : "";
                 combination.code = linkComb.Reference;
 
-                if (linkComb.MinimalQuantity != null) combination.warn_level = (decimal?)linkComb.MinimalQuantity;
+                if (linkComb.MinimalQuantity != null) combination.warn_level = linkComb.MinimalQuantity;
                 if (linkComb.Stock != null) combination.stock = (int)linkComb.Stock;
 
                 // Options are loaded when the cache holds none of this group, so a cache loaded for
@@ -3132,7 +3132,7 @@ namespace ShoperSharp
                     // 12.30, so the type is Pomniejsz with amount 12.30. A difference of 0 keeps
                     // Nadpisz with the full price. A product with no stock gives null and also
                     // keeps Nadpisz.
-                    roznica = (decimal?)(product.stock?.price - linkComb.PriceSell * (1 + (linkComb.TaxRate.Value / 100)));
+                    roznica = product.stock?.price - linkComb.PriceSell * (1 + (linkComb.TaxRate.Value / 100));
                     if (roznica != null)
                         roznica = Math.Round((decimal)roznica, 2);
 
@@ -3161,7 +3161,7 @@ namespace ShoperSharp
                 {
                     // For gross input, the difference is taken directly. For example, base 50.00
                     // and variant 45.00 give Pomniejsz 5.00.
-                    roznica = (decimal?)(product.stock?.price - linkComb.PriceSell);
+                    roznica = product.stock?.price - linkComb.PriceSell;
                     if (roznica != null)
                         roznica = Math.Round((decimal)roznica, 2);
 
@@ -3190,7 +3190,7 @@ namespace ShoperSharp
                 {
                     // The wholesale difference is taken against the product's wholesale price,
                     // which may be null and then keeps Nadpisz.
-                    roznica2 = (decimal?)(product.stock?.price_wholesale - linkComb.PriceSell2 * (1 + (linkComb.TaxRate.Value / 100)));
+                    roznica2 = product.stock?.price_wholesale - linkComb.PriceSell2 * (1 + (linkComb.TaxRate.Value / 100));
                     if (roznica2 != null)
                         roznica2 = Math.Round((decimal)roznica2, 2);
 
@@ -3213,7 +3213,7 @@ namespace ShoperSharp
                 }
                 else
                 {
-                    roznica2 = (decimal?)(product.stock?.price_wholesale - linkComb.PriceSell2);
+                    roznica2 = product.stock?.price_wholesale - linkComb.PriceSell2;
                     if (roznica2 != null)
                         roznica2 = Math.Round((decimal)roznica2, 2);
 
@@ -3243,7 +3243,7 @@ namespace ShoperSharp
                 {
                     // The special price follows the same rules, using the product's special price
                     // as the base.
-                    roznica3 = (decimal?)(product.stock?.price_special - linkComb.PriceSell3 * (1 + (linkComb.TaxRate.Value / 100)));
+                    roznica3 = product.stock?.price_special - linkComb.PriceSell3 * (1 + (linkComb.TaxRate.Value / 100));
                     if (roznica3 != null)
                         roznica3 = Math.Round((decimal)roznica3, 2);
 
@@ -3266,7 +3266,7 @@ namespace ShoperSharp
                 }
                 else
                 {
-                    roznica3 = (decimal?)(product.stock?.price_special - linkComb.PriceSell3);
+                    roznica3 = product.stock?.price_special - linkComb.PriceSell3;
                     if (roznica3 != null)
                         roznica3 = Math.Round((decimal)roznica3, 2);
 

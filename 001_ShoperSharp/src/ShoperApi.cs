@@ -104,7 +104,7 @@ namespace ShoperSharp
             Loged = false;
             System.Web.Script.Serialization.JavaScriptSerializer jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             // ustawienie znanych urli
-            UrlAPI = url.ToString();
+            UrlAPI = url;
             // The REST path is appended only when it is absent, so a shop address or a full API
             // address both produce the same API base. UrlShop is the same address with that path
             // removed.
@@ -403,9 +403,9 @@ namespace ShoperSharp
 
             // Page 1 is read first because its "pages" field gives the page count. The "list"
             // field holds the records of that page, at most GetListLimit (50) per page.
-            var res1 = RequestForGet<Dictionary<string, object>>(method, 1, filter);
-            int pages = int.Parse(res1["pages"].ToString());
-            List<T> result = Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(res1["list"].ToString());
+            var firstPage = RequestForGet<Dictionary<string, object>>(method, 1, filter);
+            int pages = int.Parse(firstPage["pages"].ToString());
+            List<T> result = Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(firstPage["list"].ToString());
             // Requests pages 2..pages. For example, pages = 3 makes the further calls for page 2
             // and page 3 and reports progress (1, 3) and (2, 3). When pages is 0 or 1, only the
             // first request is made.
@@ -415,15 +415,15 @@ namespace ShoperSharp
                 if (Worker?.CancellationPending ?? false)
                     break;
 
-                var pInfo2 = RequestForGet<Dictionary<string, object>>(method, i + 1, filter);
-                var page2 = Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(pInfo2["list"].ToString());
+                var pageInfo = RequestForGet<Dictionary<string, object>>(method, i + 1, filter);
+                var pageRecords = Newtonsoft.Json.JsonConvert.DeserializeObject<List<T>>(pageInfo["list"].ToString());
 
                 // Concat followed by ToList builds a new list on every page, and the records keep
                 // page order.
-                result = result.Concat(page2).ToList();
+                result = result.Concat(pageRecords).ToList();
                 // A null or throwing progress handler is ignored, so reporting can never stop the
                 // download.
-                try { OnPostepPrac((i), pages, "Trwa odbieranie danych z API"); } catch { }
+                try { OnPostepPrac(i, pages, "Trwa odbieranie danych z API"); } catch { }
             }
             return result;
         }

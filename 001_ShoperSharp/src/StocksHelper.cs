@@ -321,7 +321,7 @@ namespace ShoperSharp
 						try
 						{
 							// Progress counts from 1, e.g. the 3rd of 10 rows reports (3, 10).
-							OnPostepPrac.Invoke((i) + 1, StanyDoZmiany.Count);
+							OnPostepPrac.Invoke(i + 1, StanyDoZmiany.Count);
 						}
 						catch
 						{

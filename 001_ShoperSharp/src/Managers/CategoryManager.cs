@@ -39,7 +39,7 @@ namespace ShoperSharp.Managers
         /// <returns></returns>
         public List<category_tree> GetPlainTree()
         {
-            // Fetches the nested tree as one object under id 1 rather than as a paged list.
+            // Fetches the nested tree in one request for page 1 rather than as a paged list.
             Plain_Tree = shoperConn.RequestForGet<List<category_tree>>("categories-tree", 1, null);
 
             return Plain_Tree;
