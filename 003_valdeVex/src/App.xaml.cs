@@ -11,7 +11,7 @@ namespace valdeVex
         void Application_Startup(object sender, StartupEventArgs e)
         {
             LoadingWindow window = new LoadingWindow();
-            window.textBlockWersja.Text = "Wersja: 1.1.1";
+            window.textBlockWersja.Text = "Wersja: " + UstawieniaGlobalne.Wersja;
             window.Show();
 
             MainWindow mw = new MainWindow();

@@ -230,7 +230,7 @@ namespace valdeVex
         /// </summary>
         async private void PobierzInfoONowejWersji()
         {
-            labelWersjaZainstalowana.Content = "1.1.1";
+            labelWersjaZainstalowana.Content = UstawieniaGlobalne.Wersja;
             
             try
             {
@@ -244,7 +244,7 @@ namespace valdeVex
                     {
                         // Versions are compared part by part, so "1.1.10" counts as newer than
                         // "1.1.9" and "1.2.0" as newer than "1.1.1".
-                        Version nasza = new Version("1.1.1");
+                        Version nasza = new Version(UstawieniaGlobalne.Wersja);
                         Version inna = new Version(innfoLista[0]);
 
                         if (inna == nasza)

@@ -248,16 +248,16 @@ namespace valdeVex
             // Starts when the first one ends and goes from the opaque colour back to transparent
             // over 300 ms. It is composed after the first, so the fade-in keeps running until then;
             // with the default HoldEnd fill, the background stays transparent afterwards.
-            ColorAnimation firstAnimation2 = new ColorAnimation();
-            firstAnimation2.BeginTime = TimeSpan.FromMilliseconds(300);
-            firstAnimation2.From = (Color)ColorConverter.ConvertFromString("#FFE0EA12");
-            firstAnimation2.To = (Color)ColorConverter.ConvertFromString("#00ffea00");
-            firstAnimation2.Duration = TimeSpan.FromMilliseconds(300);
-            Storyboard firstStoryboard2 = new Storyboard();
-            firstStoryboard2.Children.Add(firstAnimation2);
-            Storyboard.SetTarget(firstAnimation2, tb);
-            Storyboard.SetTargetProperty(firstAnimation2, new PropertyPath("(TextBlock.Background).(SolidColorBrush.Color)"));
-            firstStoryboard2.Begin(tb, HandoffBehavior.Compose);
+            ColorAnimation secondAnimation = new ColorAnimation();
+            secondAnimation.BeginTime = TimeSpan.FromMilliseconds(300);
+            secondAnimation.From = (Color)ColorConverter.ConvertFromString("#FFE0EA12");
+            secondAnimation.To = (Color)ColorConverter.ConvertFromString("#00ffea00");
+            secondAnimation.Duration = TimeSpan.FromMilliseconds(300);
+            Storyboard secondStoryboard = new Storyboard();
+            secondStoryboard.Children.Add(secondAnimation);
+            Storyboard.SetTarget(secondAnimation, tb);
+            Storyboard.SetTargetProperty(secondAnimation, new PropertyPath("(TextBlock.Background).(SolidColorBrush.Color)"));
+            secondStoryboard.Begin(tb, HandoffBehavior.Compose);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace valdeVex.Ankiety
             // not sent.
             opis += "&nip=" + UstawieniaGlobalne.LicencjaNIP;
             opis += "&www=" + UstawieniaGlobalne.LicencjaAdresWWW;
-            opis += "&v=1.1.1";
+            opis += "&v=" + UstawieniaGlobalne.Wersja;
             opis += "&s=shoper";
             opis += "&e=gt";
             

@@ -298,7 +298,7 @@ namespace valdeVex.Stany
                 string[] items = listBoxLogi.Items.Cast<ListBoxItem>().Select(i => { return i.Content.ToString(); }).ToArray();
                 Clipboard.SetText(String.Join(Environment.NewLine, items));
             }
-            catch (Exception ex1)
+            catch (Exception)
             {
 
             }

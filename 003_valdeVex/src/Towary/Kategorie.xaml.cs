@@ -143,7 +143,7 @@ namespace valdeVex.Towary
                 if (kategorieSklep != null)
                 {
                     //dodawanie głównych kategorii
-                    kategorieSklep = kategorieSklep.OrderBy(k => k.id).ToList<category_tree_filled>();
+                    kategorieSklep = kategorieSklep.OrderBy(k => k.id).ToList();
                     foreach (category_tree_filled k in kategorieSklep)
                     {
                         // The third constructor argument gets the parent's id. A main category has
@@ -295,9 +295,7 @@ namespace valdeVex.Towary
 
         private void ListBox_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            object o = shopCategoryTree.SelectedItem;
-
-            if (o != null)
+            if (shopCategoryTree.SelectedItem != null)
             {
                 RefreshViews();
             }
@@ -969,7 +967,7 @@ namespace valdeVex.Towary
         /// and kept for the silent reloads.
         /// </summary>
         private static char CsvKolumna = ';';
-        private static char CsvSeparator = '"';
+        private static char CsvTekst = '"';
         private static string CsvKodowanie = "UTF-8";
         private static bool CsvPierwszyHeader = true;
 
@@ -1030,10 +1028,10 @@ namespace valdeVex.Towary
                             CsvKodowanie = csvFrom.encode;
                             CsvKolumna = csvFrom.column;
                             CsvPierwszyHeader = true;
-                            CsvSeparator = csvFrom.text;
+                            CsvTekst = csvFrom.text;
                         }
 
-                        dTable = FileReader.GetDataTableFromCsv(source, CsvKolumna, CsvSeparator, CsvKodowanie, true);
+                        dTable = FileReader.GetDataTableFromCsv(source, CsvKolumna, CsvTekst, CsvKodowanie, true);
                         if (comboBoxArkusze.Items.Count == 0)
                         {
                             comboBoxArkusze.Items.Add("CSV");
@@ -1210,7 +1208,7 @@ namespace valdeVex.Towary
                                 // Deletion goes straight to the shop. The tree is then rebuilt
                                 // from a fresh fetch, which also clears the categories loaded from
                                 // the file.
-                                UstawieniaGlobalne.ShoperHelper.Products.CategoryManager.Delete((int)kD.ID);
+                                UstawieniaGlobalne.ShoperHelper.Products.CategoryManager.Delete(kD.ID);
                                 FunkcjeUI.DodajLogListBox(listBoxLogi, new WiadomoscLoga($"Usunięto kategorię \"{kD.Nazwa}\" [ID:{kD.ID.ToString()}]", ERodzajInfo.Informacja));
                                 buttonOdswiezKat_Click(null, null);
                             }

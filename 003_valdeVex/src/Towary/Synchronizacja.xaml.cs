@@ -40,7 +40,7 @@ namespace valdeVex.Towary
     /// outlive any single instance.
     /// </summary>
     private static char CsvKolumna = ';';
-    private static char CsvSeparator = '"';
+    private static char CsvTekst = '"';
     private static string CsvKodowanie = "UTF-8";
     private static bool CsvPierwszyHeader = true;
     private static string NazwaKolumny = "";
@@ -526,9 +526,7 @@ namespace valdeVex.Towary
 
     private string PobierzNazweKategoriiDlaDrzewkaWewnetrznego( string danePlik )
     {
-      var separatorKategorii = ParametryTowarow.SeparatorKategorii;
-
-      string separator = separatorKategorii;
+      string separator = ParametryTowarow.SeparatorKategorii;
       // Example: with separator "/", "Odzież / Buty /" becomes "odzież=>buty". Only one space on
       // each side of a separator is dropped. The shop side is compared after lower-casing and
       // trimming only. An empty or null separator makes Replace throw, and UstawKategorie logs
@@ -967,10 +965,10 @@ namespace valdeVex.Towary
               CsvKodowanie = CsvForm.encode;
               CsvKolumna = CsvForm.column;
               CsvPierwszyHeader = true;
-              CsvSeparator = CsvForm.text;
+              CsvTekst = CsvForm.text;
             }
 
-            dTable = FileReader.GetDataTableFromCsv( source, CsvKolumna, CsvSeparator, CsvKodowanie, true );
+            dTable = FileReader.GetDataTableFromCsv( source, CsvKolumna, CsvTekst, CsvKodowanie, true );
 
             if( comboBoxArkusze.Items.Count == 0 )
             {
@@ -1102,26 +1100,26 @@ namespace valdeVex.Towary
     {
       if( wczytanySchematDT != null )
       {
-        int czyColCount = wczytanySchematDT.Columns.Count;
+        int liczbaKolumnSchematu = wczytanySchematDT.Columns.Count;
 
-        bool czyOtworzycy = true;
+        bool czyOtworzyc = true;
         if( wyswietlajBledy )
         {
-          if( czyColCount != SchematNaDgv.Count )
+          if( liczbaKolumnSchematu != SchematNaDgv.Count )
           {
             if( MessageBox.Show( "Ilość kolumn w pliku importu i w pliku schematu się nie zgadza. Czy chcesz otworzyć ten schemat mimo to?", "Czy na pewno chcesz otworzyć?", MessageBoxButton.YesNo, MessageBoxImage.Warning ) == MessageBoxResult.No )
             {
-              czyOtworzycy = false;
+              czyOtworzyc = false;
             }
           }
         }
 
-        if( czyOtworzycy )
+        if( czyOtworzyc )
         {
           var LISTA = PoleSchematuProduktu.Wszystkie();
 
           //LOOP ROW
-          for( int jx = 0; jx < czyColCount; jx++ )
+          for( int jx = 0; jx < liczbaKolumnSchematu; jx++ )
           {
             if( SchematNaDgv.Count > jx && wczytanySchematDT.Columns.Count > jx )
             {
@@ -1275,8 +1273,6 @@ namespace valdeVex.Towary
 
       for( int i = 0; i < dTable.Columns.Count; i++ )
       {
-        string columnName = dTable.Columns[i].ColumnName.ToLower();
-
         // A file column is matched in this order: the exact display name (ignoring case), then the
         // shortest field name that contains the column name, then the longest field name contained
         // in the column name. Example: column "ab" picks "abc" over "abcd" in step two, and column

@@ -69,7 +69,7 @@ namespace valdeVex.Ustawienia
                 textBox_SyncTwSklepNexo.Text = Properties.Settings.Default.auto_sync_tw_sklepNexo.ToString(); 
             }
             catch (Exception) { }
-            try { if (Properties.Settings.Default.Shop_IdJezyka > 0) { comboBoxJezykSklepu.SelectedValue = Properties.Settings.Default.Shop_IdJezyka; GlobalSettings.LangID = (int)Properties.Settings.Default.Shop_IdJezyka;} } catch (Exception) { }
+            try { if (Properties.Settings.Default.Shop_IdJezyka > 0) { comboBoxJezykSklepu.SelectedValue = Properties.Settings.Default.Shop_IdJezyka; GlobalSettings.LangID = Properties.Settings.Default.Shop_IdJezyka;} } catch (Exception) { }
             #endregion
             ZaladujTimery();
         }
@@ -128,10 +128,10 @@ namespace valdeVex.Ustawienia
                 timerSyncStanyNexoSklep_Sekund++; //sekunda wiecej
                 // Example: with 900 s and a counter of 1, the label shows "0d 00g 14m 59s".
                 var time = TimeSpan.FromSeconds(minuty - timerSyncStanyNexoSklep_Sekund); //sekundy - sekundy od ostatniego uplywu czasomierza
-                string dzis = string.Format("{0:D1}d {1:D2}g {2:D2}m {3:D2}s", time.Days, time.Hours, time.Minutes, time.Seconds);
+                string pozostalo = string.Format("{0:D1}d {1:D2}g {2:D2}m {3:D2}s", time.Days, time.Hours, time.Minutes, time.Seconds);
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    labelPozostaloStanyNexoSklep.Content = "(do następnej pozostało: " + dzis + ")";
+                    labelPozostaloStanyNexoSklep.Content = "(do następnej pozostało: " + pozostalo + ")";
                 }));
             }
         }
@@ -162,10 +162,10 @@ namespace valdeVex.Ustawienia
             {
                 timerSyncTowaryNexoSklep_Sekund++; //sekunda wiecej
                 var time = TimeSpan.FromSeconds(minuty - timerSyncTowaryNexoSklep_Sekund); //sekundy - sekundy od ostatniego uplywu czasomierza
-                string dzis = string.Format("{0:D1}d {1:D2}g {2:D2}m {3:D2}s", time.Days, time.Hours, time.Minutes, time.Seconds);
+                string pozostalo = string.Format("{0:D1}d {1:D2}g {2:D2}m {3:D2}s", time.Days, time.Hours, time.Minutes, time.Seconds);
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    labelPozostaloTwNexoSklep.Content = "(do następnej pozostało: " + dzis + ")";
+                    labelPozostaloTwNexoSklep.Content = "(do następnej pozostało: " + pozostalo + ")";
                 }));
             }
         }
